@@ -1,0 +1,88 @@
+using BBGamelib;
+using BBGamelib.utils;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace valvidor.piggy.carrot.logic.playing
+{
+    public static class PUtils
+    {
+        public static Vector2 Rotate(Vector2 v, float degrees)
+        {
+            float radians = Mathf.Sin(degrees * Mathf.Deg2Rad);
+            float cos = Mathf.Cos(degrees * Mathf.Deg2Rad);
+            float tx = v.x;
+            float ty = v.y;
+            v.x = (cos * tx) - (radians * ty);
+            v.y = (radians * tx) + (cos * ty);
+            return v;
+        }
+
+        public static bool RectIntersect(Rect rectA, Rect rectB)
+        {
+            return rectA.Overlaps(rectB);
+        }
+
+        public static Vector2 Vector2FromString(string s)
+        {
+            string[] comByS = s.Substring(1, s.Length - 2).Split(new char[] { ',' });
+            float x = Convert.ToSingle(comByS[0]);
+            float y = Convert.ToSingle(comByS[1]);
+            Vector2 poi = new Vector2(x, y);
+            return poi;
+        }
+
+        /// <summary>
+        /// 计算关卡完成得分
+        /// </summary>
+        public static int CountScore(int step, int perfectStep)
+        {
+            float k = 1f * step / perfectStep;
+            int score = (int)(15000 - k * 5000);
+            if (score == 0)
+            {
+                score = 100;
+            }
+            int s = Mathf.RoundToInt(score);
+            return s;
+        }
+
+        public static T Find<T>(this utList<T> list, Func<T, bool> func)
+        {
+            if(list != null)
+            {
+                for(utNode<T> v = list.head; v != null; v = v.next)
+                {
+                    if(func(v.obj))
+                    {
+                        return v.obj;
+                    }
+                }
+            }
+            return default(T);
+        }
+
+        public static void Loop<T>(this utList<T> list, Action<T> func)
+        {
+            if (list != null)
+            {
+                for (utNode<T> v = list.head; v != null; v = v.next)
+                {
+                    func(v.obj);
+                }
+            }
+        }
+
+        public static void Loop<T>(this List<T> list, Action<T> func)
+        {
+            if (list != null)
+            {
+                foreach (T v in list)
+                {
+                    func(v);
+                }
+            }
+        }
+    }
+}

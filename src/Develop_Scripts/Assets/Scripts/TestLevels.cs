@@ -1,0 +1,28 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using valvidor.piggy.carrot.logic.playing;
+
+public class TestLevels
+{
+	public TestLevels ()
+	{
+	}
+
+	public static void StartTest()
+	{
+		AppDelegate.appDelegate.StartCoroutine(Loop());
+	}
+
+	private static IEnumerator Loop()
+	{
+		for (int id = 0; id < 160; id ++)
+		{
+			int stageId = Mathf.FloorToInt (id / 10f);
+
+			PMain.Go (stageId, id);
+
+			yield return new WaitForSeconds (5f);
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+using BBGamelib;
+
+namespace valvidor.piggy.carrot.logic.playing
+{
+    public class PMono : MonoBehaviour
+    {
+    }
+}
