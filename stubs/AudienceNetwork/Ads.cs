@@ -1,0 +1,196 @@
+// Stand-in for Facebook Audience Network's Unity SDK (AdView, InterstitialAd, RewardedVideoAd): ads load on the next frame; a shown ad logs its impression (the rewarded signal), then closes.
+using System;
+using UnityEngine;
+
+namespace AudienceNetwork
+{
+    public enum AdSize
+    {
+        BANNER_HEIGHT_50,
+        BANNER_HEIGHT_90,
+        RECTANGLE_HEIGHT_250,
+    }
+
+    public enum AdPosition
+    {
+        CUSTOM,
+        TOP,
+        BOTTOM,
+    }
+
+    public delegate void FBAdViewBridgeCallback();
+    public delegate void FBAdViewBridgeErrorCallback(string error);
+    public delegate void FBInterstitialAdBridgeCallback();
+    public delegate void FBInterstitialAdBridgeErrorCallback(string error);
+    public delegate void FBRewardedVideoAdBridgeCallback();
+    public delegate void FBRewardedVideoAdBridgeErrorCallback(string error);
+
+    // What the three ad kinds share: the AdHandler of the registered GameObject (callbacks run there, so none arrive
+    // without Register or after the GameObject is destroyed) and Dispose (no callback after it).
+    internal sealed class AdCore
+    {
+        private AdHandler handler;
+        private bool disposed;
+        internal bool loaded;
+
+        internal void Register(GameObject gameObject)
+        {
+            handler = gameObject.AddComponent<AdHandler>();
+        }
+
+        internal void Dispose()
+        {
+            disposed = true;
+            loaded = false;
+        }
+
+        internal void Post(Action action)
+        {
+            if (disposed || handler == null) return;
+            handler.ExecuteOnMainThread(() =>
+            {
+                if (!disposed) action();
+            });
+        }
+    }
+
+    public class AdView : IDisposable
+    {
+        private readonly AdCore core = new AdCore();
+
+        public string PlacementId { get; }
+
+        public void Register(GameObject gameObject)
+        {
+            core.Register(gameObject);
+        }
+
+        public void Dispose()
+        {
+            core.Dispose();
+        }
+
+        public AdView(string placementId, AdSize size)
+        {
+            PlacementId = placementId;
+        }
+
+        public FBAdViewBridgeCallback AdViewDidLoad { get; set; }
+
+        public FBAdViewBridgeErrorCallback AdViewDidFailWithError { get; set; }
+
+        public void LoadAd()
+        {
+            core.Post(() =>
+            {
+                core.loaded = true;
+                AdViewDidLoad?.Invoke();
+            });
+        }
+
+        // Nothing is drawn here; true when the banner is loaded.
+        public bool Show(AdPosition position)
+        {
+            return core.loaded;
+        }
+    }
+
+    public class InterstitialAd : IDisposable
+    {
+        private readonly AdCore core = new AdCore();
+
+        public string PlacementId { get; }
+
+        public void Register(GameObject gameObject)
+        {
+            core.Register(gameObject);
+        }
+
+        public void Dispose()
+        {
+            core.Dispose();
+        }
+
+        public InterstitialAd(string placementId)
+        {
+            PlacementId = placementId;
+        }
+
+        public FBInterstitialAdBridgeCallback InterstitialAdDidLoad { get; set; }
+
+        public FBInterstitialAdBridgeErrorCallback InterstitialAdDidFailWithError { get; set; }
+
+        public FBInterstitialAdBridgeCallback InterstitialAdDidClose { get; set; }
+
+        public void LoadAd()
+        {
+            core.Post(() =>
+            {
+                core.loaded = true;
+                InterstitialAdDidLoad?.Invoke();
+            });
+        }
+
+        // A loaded ad shows once and closes on the next frame; false (nothing happens) when not loaded.
+        public bool Show()
+        {
+            if (!core.loaded) return false;
+            core.loaded = false;
+            core.Post(() => InterstitialAdDidClose?.Invoke());
+            return true;
+        }
+    }
+
+    public class RewardedVideoAd : IDisposable
+    {
+        private readonly AdCore core = new AdCore();
+
+        public string PlacementId { get; }
+
+        public void Register(GameObject gameObject)
+        {
+            core.Register(gameObject);
+        }
+
+        public void Dispose()
+        {
+            core.Dispose();
+        }
+
+        public RewardedVideoAd(string placementId)
+        {
+            PlacementId = placementId;
+        }
+
+        public FBRewardedVideoAdBridgeCallback RewardedVideoAdDidLoad { get; set; }
+
+        public FBRewardedVideoAdBridgeErrorCallback RewardedVideoAdDidFailWithError { get; set; }
+
+        public FBRewardedVideoAdBridgeCallback RewardedVideoAdDidClose { get; set; }
+
+        public FBRewardedVideoAdBridgeCallback RewardedVideoAdWillLogImpression { get; set; }
+
+        public void LoadAd()
+        {
+            core.Post(() =>
+            {
+                core.loaded = true;
+                RewardedVideoAdDidLoad?.Invoke();
+            });
+        }
+
+        // A loaded ad shows once: the impression is logged on the next frame, the ad closes on the one after;
+        // false (nothing happens) when not loaded.
+        public bool Show()
+        {
+            if (!core.loaded) return false;
+            core.loaded = false;
+            core.Post(() =>
+            {
+                RewardedVideoAdWillLogImpression?.Invoke();
+                core.Post(() => RewardedVideoAdDidClose?.Invoke());
+            });
+            return true;
+        }
+    }
+}
