@@ -12,6 +12,7 @@ namespace valvidor.piggy.carrot
 		public static readonly bool EnableAllLevels = false;
 		public static readonly bool UnlimitedEnergy = false;
 		public static readonly bool EnableHomeAd = true;
+		public static readonly bool k_Shortcut_EnterGame = false;
 
 		public static readonly bool HasBgm = true;
 		public static readonly bool HasIap = true;

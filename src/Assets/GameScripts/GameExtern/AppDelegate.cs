@@ -6,13 +6,9 @@ using BBGamelib;
 using valvidor;
 using valvidor.piggy.carrot.logic;
 using valvidor.piggy.carrot.logic.data;
-using UnityEngine.EventSystems;
-using valvidor.piggy.carrot.logic.sound;
-using UnityEngine.SceneManagement;
 using valvidor.piggy.carrot.logic.home;
 using VALVIDOR.RPG.Utils;
 using UnityEngine.Purchasing;
-using UnityEngine.SocialPlatforms;
 using VALVIDOR.Ads2;
 using valvidor.piggy.carrot.gui;
 

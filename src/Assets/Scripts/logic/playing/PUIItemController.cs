@@ -1,6 +1,5 @@
 using BBGamelib;
 using BBGamelib.scheduler;
-using VALVIDOR.Piggy.Shared;
 using valvidor.piggy.carrot.gui.playing;
 using valvidor.piggy.carrot.logic.data;
 using valvidor.piggy.carrot.logic.store;
@@ -30,7 +29,7 @@ namespace valvidor.piggy.carrot.logic.playing
                 UnityEvent e = guiItem.btn.onClick;
                 e.AddListener(onBtnClick);
             }
-            if (PMap.AspectType == PMap.kAspectType.phone)
+            if (PMap.AspectType == PMap.kAspectType.pad)
             {
                 _itembarContent = guiItem.contentH;
             }

@@ -1,5 +1,4 @@
 using BBGamelib;
-using BBGamelib.utils;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -17,7 +17,7 @@ namespace valvidor.piggy.carrot.logic.playing
 
             isTouchEnabled = true;
             isMouseEnabled = true;
-            touchMode = kCCTouchesMode.OneByOne;
+            touchMode = kCCTouchesMode.kCCTouchesOneByOne;
             touchPriority = PMap.TH_PRIOTIY_GAME;
             mousePriority = PMap.TH_PRIOTIY_GAME;
         }

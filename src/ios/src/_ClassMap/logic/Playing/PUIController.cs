@@ -101,7 +101,7 @@ namespace valvidor.piggy.carrot.logic.playing
         private void hideBtns() {
             GUIMain gui = AppDelegate.appDelegate.gui;
 			GUIPlaying playing = gui.Playing;
-			if (PMap.AspectType == PMap.kAspectType.H)
+			if (PMap.AspectType == PMap.kAspectType.pad)
 				playing.hideBtnsH();
 			else
 				playing.hideBtnsV();

@@ -14,8 +14,6 @@ using VALVIDOR.RPG.Utils;
 using TMPro;
 using VALVIDOR.Ads2;
 using valvidor.piggy.carrot.logic.store;
-using valvidor.piggy.carrot.logic.appleStore;
-using NativeUtils;
 
 namespace valvidor.piggy.carrot.logic.chooseLevel
 {
@@ -108,11 +106,11 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
                 GUIChooseLevel.btnAd.gameObject.SetActive(false);
             }
 
-            if (!GUIChooseLevel.btnAd.interactable && isRuning && !_isCheckingAd)
+            if (!GUIChooseLevel.btnAd.interactable && isRunning && !_isCheckingAd)
             {
                 _isCheckingAd = true;
                 UtilsAsyn.ExecuteAfterSeconds(1f, () => {
-                    if (!isRuning)
+                    if (!isRunning)
                           return;
                     _isCheckingAd = false;
                     updateLeafAdButton();

@@ -3,9 +3,7 @@ using UnityEngine;
 using VALVIDOR.Shared;
 using TMPro;
 using UnityEngine.UI;
-using UnityEngine.EventSystems;
 using valvidor.piggy.carrot.gui;
-using NativeUtils;
 using valvidor.piggy.carrot.logic.data;
 using PowerupKind = VALVIDOR.RPG.Utils.Consts.PowerupKind;
 
