@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace valvidor.piggy.carrot.gui.store
+{
+	public class GUIStoreTab : MonoBehaviour
+	{
+		public Toggle toggle;
+	}
+}
