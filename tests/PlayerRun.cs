@@ -19,6 +19,9 @@ namespace Tests
 		{
 			get
 			{
+				var root = Environment.GetEnvironmentVariable("REPO_ROOT");
+				if (!string.IsNullOrEmpty(root))
+					return root;
 				var dir = new DirectoryInfo(AppContext.BaseDirectory);
 				while (!Directory.Exists(Path.Combine(dir.FullName, "examples", "Player")))
 					dir = dir.Parent;
@@ -28,7 +31,9 @@ namespace Tests
 
 		public string Run(string script, string web = null)
 		{
-			var dll = Path.Combine(RepoRoot, "examples", "Player", "bin", "Debug", "net10.0", "Player.dll");
+			var dll = Environment.GetEnvironmentVariable("PLAYER_DLL");
+			if (string.IsNullOrEmpty(dll))
+				dll = Path.Combine(RepoRoot, "examples", "Player", "bin", "Debug", "net10.0", "Player.dll");
 			var info = new ProcessStartInfo("dotnet", "\"" + dll + "\"")
 			{
 				RedirectStandardInput = true,
