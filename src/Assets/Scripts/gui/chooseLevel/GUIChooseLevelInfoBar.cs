@@ -12,5 +12,11 @@ namespace valvidor.piggy.carrot.gui.chooseLevel
 		public Image barEnergyTime;
 		public Text barEnergyTimeText;
 		public Text barStarText;
+
+		void Awake()
+		{
+			// the countdown sits in the energy timer, and shows with it.
+			barEnergyTimeText.transform.SetParent(barEnergyTime.transform, false);
+		}
 	}
 }

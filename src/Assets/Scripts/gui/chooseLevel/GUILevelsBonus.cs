@@ -31,6 +31,8 @@ namespace valvidor.piggy.carrot.gui.chooseLevel
 		public GUIButtonScript btnScript;
 		public Text starNum;
 		public bool isDirty;
+		public GameObject lockIcon;
+		public GameObject opened;
 
 		kState _state;
 
@@ -43,6 +45,8 @@ namespace valvidor.piggy.carrot.gui.chooseLevel
 			{
 				_state = value;
 				btnScript.button.interactable = (value == kState.unlocked);
+				lockIcon.SetActive(value == kState.locked);
+				opened.SetActive(value == kState.hasGotten);
 			}
 		}
 	}

@@ -18,6 +18,19 @@ namespace valvidor.piggy.carrot.gui.chooseLevel
 		public Text requireText;
 		public GameObject particle;
 
-		public Status status { get; set; }
+		Status _status;
+
+		// an opened stage shows its stars; the others the lock and the leaves or stars they need.
+		public Status status
+		{
+			get { return _status; }
+			set
+			{
+				_status = value;
+				starText.gameObject.SetActive(value == Status.opened);
+				requireText.gameObject.SetActive(value != Status.opened);
+				lockBtnScript.gameObject.SetActive(value != Status.opened);
+			}
+		}
 	}
 }

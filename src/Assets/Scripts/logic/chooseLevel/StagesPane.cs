@@ -127,6 +127,7 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
                     Save.Instance.leafNum -= requireLeaves;
                     Save.Instance.unlockStages.Add(stageId);
                     Save.Instance.writeSave();
+                    NSNotificationCenter.defaultCenter.postNotification("LeavesChanged", this);
                     updateStages();
 
                     // 播放解锁动效

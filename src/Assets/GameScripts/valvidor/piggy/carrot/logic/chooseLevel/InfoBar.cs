@@ -83,6 +83,7 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
                 var showCd = Math.Ceiling(Config.EnergyCd - cd);
                 TimeSpan t = TimeSpan.FromSeconds(showCd);
                 GUIChooseLevel.infoBar.barEnergyTimeText.text = string.Format("{0:D2}:{1:D2}", t.Minutes, t.Seconds);
+                GUIChooseLevel.infoBar.barEnergyTime.gameObject.SetActive(true);
                 Save.Instance.energyTime = nowTime - TimeSpan.FromSeconds(cd);
             }
             else
