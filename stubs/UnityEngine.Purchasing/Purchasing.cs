@@ -191,9 +191,25 @@ namespace UnityEngine.Purchasing
             StoreController c = new StoreController(listener, new ProductCollection(products.ToArray()));
             PurchasingCallbacks.Post(() =>
             {
+                if (initFailure.HasValue)
+                {
+                    InitializationFailureReason reason = initFailure.Value;
+                    initFailure = null;
+                    listener.OnInitializeFailed(reason);
+                    return;
+                }
                 controller = c;
                 listener.OnInitialized(c, c);
             });
+        }
+
+        private static InitializationFailureReason? initFailure;
+
+        // Test hook (not Unity API, nothing in the game calls it): the pending (or next) initialization answers
+        // OnInitializeFailed(reason) instead of OnInitialized, as a device without billing would.
+        public static void FailInitializationForTest(InitializationFailureReason reason)
+        {
+            initFailure = reason;
         }
 
         // Test hook (not Unity API, nothing in the game calls it): the store reports the product as paid, at once, through

@@ -38,7 +38,9 @@ namespace valvidor.piggy.carrot.logic
             item.num = num;
             _GotItems.DL_APPEND(item);
 
-            PopDialog();
+            // while the popup is open the grant waits for Done (OnBtnDone pops the next).
+            if (AppDelegate.appDelegate.gui.GotItems.Animator.GetCurrentAnimatorStateInfo(0).IsName("GotItemsClose"))
+                PopDialog();
         }
 
         static void PopDialog()
