@@ -19,7 +19,7 @@ namespace VALVIDOR.Shared {
 		static IEnumerator ExecuteAfterFramesAsyn(int frames, Action action){
 			int leftFrames = frames;
 			while (leftFrames > 0) {
-				if (Pause) {
+				while (Pause) {
 					yield return 1;
 				}
 				leftFrames -= 1;
@@ -38,7 +38,7 @@ namespace VALVIDOR.Shared {
 		static IEnumerator ExecuteAfterSecondsAsyn(float seconds, Action action){
 			float elapsed = 0;
 			while (elapsed < seconds) {
-				if (Pause) {
+				while (Pause) {
 					yield return 1;
 				}
 				elapsed += Time.deltaTime;

@@ -27,7 +27,13 @@ namespace BBGamelib
 		public float backgroundMusicVolume
 		{
 			get { return _backgroundMusicVolume; }
-			set { _backgroundMusicVolume = value < 0 ? 0 : (value > 1 ? 1 : value); }
+			set
+			{
+				float v = value < 0 ? 0 : (value > 1 ? 1 : value);
+				if (v != _backgroundMusicVolume)
+					System.Console.WriteLine("Audio: music volume " + v.ToString(System.Globalization.CultureInfo.InvariantCulture));
+				_backgroundMusicVolume = v;
+			}
 		}
 
 		// Resource path of the music playing now (stand-in extra, for tests), null when none.
@@ -36,6 +42,7 @@ namespace BBGamelib
 		public void playBackgroundMusic(string path, bool loop)
 		{
 			_backgroundMusic = path;
+			System.Console.WriteLine("Audio: play music " + path);
 		}
 
 		public void playEffect(string path)

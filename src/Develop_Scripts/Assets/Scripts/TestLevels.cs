@@ -16,7 +16,7 @@ public class TestLevels
 
 	private static IEnumerator Loop()
 	{
-		for (int id = 0; id < 160; id ++)
+		for (int id = 0; Resources.Load<TextAsset>("Maps/" + (id + 1)) != null; id ++)
 		{
 			int stageId = Mathf.FloorToInt (id / 10f);
 
