@@ -136,7 +136,8 @@ static class Program
 		var pos = node.parent == null ? node.position : node.parent.convertToWorldSpace(node.position);
 		var image = node.GetType().GetField("imageName")?.GetValue(node) as string;
 		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "node {0}{1}{2} at ({3:0},{4:0})",
-			indent, node.GetType().Name, image != null ? " " + image : "", pos.x, pos.y));
+			indent, node.GetType().Name, image != null ? " " + image : "", pos.x, pos.y)
+			+ (node is CCLabelProtocol label ? " \"" + label.text + "\"" : ""));
 		if (node.children != null)
 			foreach (CCNode child in node.children)
 				showNode(child, indent + "  ");

@@ -32,6 +32,7 @@ namespace valvidor.piggy.carrot.logic.playing
                         CCDebug.Log( "GameOver0" );
                         tile.isToRemove = true;
                         PMain.Shared.popGameover();
+                        cleanToRemoves(); // else the falling tile still finds the squashed hero and opens the popup again
                         return;
                     }
                     
