@@ -29,7 +29,7 @@ namespace Tests
 			}
 		}
 
-		public string Run(string script, string web = null)
+		public string Run(string script, string web = null, string lang = null)
 		{
 			var dll = Environment.GetEnvironmentVariable("PLAYER_DLL");
 			if (string.IsNullOrEmpty(dll))
@@ -42,6 +42,8 @@ namespace Tests
 				WorkingDirectory = dataDir,
 			};
 			info.Environment["PLAYER_DATA"] = dataDir;
+			if (lang != null)
+				info.Environment["LC_ALL"] = lang;   // the system language (Application.systemLanguage)
 			if (web != null)
 				info.Environment["PLAYER_WEB"] = Path.Combine(RepoRoot, web);
 			else

@@ -374,7 +374,7 @@ namespace valvidor.piggy.carrot.logic.home
             var gui = AppDelegate.appDelegate.gui;
             gui.Logo.animator.SetTrigger("FadeOut");
 
-            AdDebug.IsEnable = false;
+            AdDebug.IsEnable = Setting.IsAdsDebugMode || GameConst.AdMode == GameConst.kAdMode.develope;
             AdsManager.Instance.setLanguage(LangUtils.GetSystemLanguage());
 
             if (GameConst.AdMode == GameConst.kAdMode.resources)
