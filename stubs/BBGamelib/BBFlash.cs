@@ -100,11 +100,6 @@ namespace BBGamelib
 			set { _loop = value; }
 		}
 
-		// 0 .. totalFrames-1
-		public int currentFrame { get { return _currentFrame; } }
-
-		public bool isPlaying { get { return _isPlaying && !_isPaused; } }
-
 		// Plays from the current frame (from the first when a clip without loop stands at its end).
 		public void play()
 		{

@@ -132,8 +132,6 @@ namespace BBGamelib
 			nameInHierarchy = resourcePath;
 		}
 
-		public bool isPlaying { get { return _isPlaying; } }
-
 		public void play()
 		{
 			_isPlaying = true;

@@ -104,8 +104,6 @@ namespace BBGamelib
 				scene.onEnter();
 		}
 
-		public bool isPaused { get { return _isPaused; } }
-
 		// Stops the scheduler ticks and the actions (touches are still dispatched).
 		public void pause()
 		{
