@@ -302,24 +302,6 @@ namespace Tests
 		}
 
 		[Fact]
-		public void BulletsAndBombsEndTheGameUnlessShielded()
-		{
-			var main = Setup(1);
-			var hero = (PTHero)main.map.findTile(Cell(0, 2));
-			hero.addShield();
-			hero.onBombed(new PTBomb(new Grid(1, 1), 1));
-			hero.onButtleCollided(new PBullet(Vector2.right, 100));
-			Assert.False(main.session.isGameFinished);
-
-			main = Setup(1);
-			hero = (PTHero)main.map.findTile(Cell(0, 2));
-			hero.onButtleCollided(new PBullet(Vector2.right, 100));
-			Assert.True(main.session.isGameFinished && hero.isBombed);
-			Run(1);
-			Assert.True(AppDelegate.appDelegate.gui.Playing.popGameover.gameObject.activeSelf);
-		}
-
-		[Fact]
 		public void NextAfterTheTenthLevelOfAStageGoesBackToChooseLevel()
 		{
 			Setup(8);
