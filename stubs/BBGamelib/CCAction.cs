@@ -8,7 +8,6 @@ namespace BBGamelib
 		public const int kCCActionTagInvalid = -1;
 
 		protected CCNode _target;
-		protected CCNode _originalTarget;
 		int _tag = kCCActionTagInvalid;
 
 		public int tag
@@ -17,15 +16,11 @@ namespace BBGamelib
 			set { _tag = value; }
 		}
 
-		public CCNode target { get { return _target; } }
-
-		public CCNode originalTarget { get { return _originalTarget; } }
-
 		public virtual bool isDone { get { return true; } }
 
 		public virtual void startWithTarget(CCNode target)
 		{
-			_originalTarget = _target = target;
+			_target = target;
 		}
 
 		public virtual void stop()

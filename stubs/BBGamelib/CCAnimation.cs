@@ -16,8 +16,6 @@ namespace BBGamelib
 
 		internal List<CCSpriteFrame> frames { get { return _frames; } }
 
-		internal float delayPerUnit { get { return _delayPerUnit; } }
-
 		internal float duration { get { return _frames.Count * _delayPerUnit; } }
 	}
 

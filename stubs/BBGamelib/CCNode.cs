@@ -339,11 +339,6 @@ namespace BBGamelib
 			schedule(selector, 0, CCScheduler.kCCRepeatForever, 0);
 		}
 
-		public void schedule(TICK_IMP selector, float interval)
-		{
-			schedule(selector, interval, CCScheduler.kCCRepeatForever, 0);
-		}
-
 		// As cocos2d: the selector runs repeat + 1 times (uint.MaxValue - 1: for ever), the first after delay;
 		// a node that is not running keeps its timers paused until onEnter.
 		public void schedule(TICK_IMP selector, float interval, uint repeat, float delay)
@@ -358,12 +353,6 @@ namespace BBGamelib
 			if (selector == null)
 				return;
 			CCDirector.sharedDirector.scheduler.unschedule(selector, this);
-		}
-
-		// The per-frame update(dt) of this node.
-		public void scheduleUpdate()
-		{
-			CCDirector.sharedDirector.scheduler.scheduleUpdate(update, this, !_isRunning);
 		}
 
 		public virtual void update(float dt)

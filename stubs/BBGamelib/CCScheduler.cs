@@ -76,17 +76,6 @@ namespace BBGamelib
 			e.timers.Add(timer);
 		}
 
-		// A per-frame selector: unlike a timer, it runs from the first tick on.
-		public void scheduleUpdate(TICK_IMP selector, object target, bool paused)
-		{
-			schedule(selector, target, 0, kCCRepeatForever, paused, 0);
-			Element e = element(target);
-			if (e != null)
-				foreach (Timer t in e.timers)
-					if (t.selector.Equals(selector) && t.elapsed == -1)
-						t.elapsed = 0;
-		}
-
 		public void unschedule(TICK_IMP selector, object target)
 		{
 			if (selector == null || target == null)

@@ -79,7 +79,6 @@ namespace BBGamelib
 	public class CCSprite : CCNodeRGBA
 	{
 		CCSpriteFrame _displayedFrame;
-		bool _flipX;
 		bool _flipY;
 		bool _opacityModifyRGB = true;
 
@@ -120,12 +119,6 @@ namespace BBGamelib
 					contentSize = new Vector2(value.rect.width, value.rect.height);
 				}
 			}
-		}
-
-		public bool flipX
-		{
-			get { return _flipX; }
-			set { _flipX = value; }
 		}
 
 		public bool flipY

@@ -14,8 +14,6 @@ namespace BBGamelib
 		public static bool ES(float a, float b) { return a < b || EQ(a, b); }
 
 		public static bool EQ(double a, double b) { return Math.Abs(a - b) < kEpsilonD; }
-		public static bool NEQ(double a, double b) { return !EQ(a, b); }
 		public static bool EB(double a, double b) { return a > b || EQ(a, b); }
-		public static bool ES(double a, double b) { return a < b || EQ(a, b); }
 	}
 }

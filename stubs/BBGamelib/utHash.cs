@@ -30,8 +30,6 @@ namespace BBGamelib
 
 		public ICollection<V> Values { get { return _dict.Values; } }
 
-		public int Count { get { return _dict.Count; } }
-
 		public IEnumerator<KeyValuePair<K, V>> GetEnumerator() { return _dict.GetEnumerator(); }
 
 		IEnumerator IEnumerable.GetEnumerator() { return _dict.GetEnumerator(); }

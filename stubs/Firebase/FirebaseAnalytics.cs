@@ -55,16 +55,6 @@ namespace Firebase.Analytics
             Print(name, new Parameter(parameterName, parameterValue));
         }
 
-        public static void LogEvent(string name, string parameterName, long parameterValue)
-        {
-            Print(name, new Parameter(parameterName, parameterValue));
-        }
-
-        public static void LogEvent(string name, string parameterName, double parameterValue)
-        {
-            Print(name, new Parameter(parameterName, parameterValue));
-        }
-
         public static void LogEvent(string name, params Parameter[] parameters)
         {
             Print(name, parameters);

@@ -133,11 +133,6 @@ namespace GoogleMobileAds.Api
             });
         }
 
-        public bool IsLoaded()
-        {
-            return loaded;
-        }
-
         // Shows the loaded ad (an ad shows once): opening on the next frame, closed on the one after. Nothing when not loaded.
         public void Show()
         {

@@ -36,26 +36,6 @@ namespace SimpleJSON
             }
         }
 
-        public virtual float AsFloat
-        {
-            get
-            {
-                float v;
-                if (float.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v)) return v;
-                return 0f;
-            }
-        }
-
-        public virtual double AsDouble
-        {
-            get
-            {
-                double v;
-                if (double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v)) return v;
-                return 0.0;
-            }
-        }
-
         // As in SimpleJSON: "true"/"false" (any case), otherwise any non-empty value counts as true.
         public virtual bool AsBool
         {
@@ -66,10 +46,6 @@ namespace SimpleJSON
                 return !string.IsNullOrEmpty(Value);
             }
         }
-
-        public virtual JSONArray AsArray { get { return this as JSONArray; } }
-
-        public virtual JSONClass AsObject { get { return this as JSONClass; } }
 
         // JSON text of this node.
         public override string ToString()
@@ -299,28 +275,10 @@ namespace SimpleJSON
             m_Kind = Kind.String;
         }
 
-        public JSONData(float aData)
-        {
-            m_Data = aData.ToString("R", CultureInfo.InvariantCulture);
-            m_Kind = Kind.Number;
-        }
-
-        public JSONData(double aData)
-        {
-            m_Data = aData.ToString("R", CultureInfo.InvariantCulture);
-            m_Kind = Kind.Number;
-        }
-
         public JSONData(bool aData)
         {
             m_Data = aData ? "true" : "false";
             m_Kind = Kind.Bool;
-        }
-
-        public JSONData(int aData)
-        {
-            m_Data = aData.ToString(CultureInfo.InvariantCulture);
-            m_Kind = Kind.Number;
         }
 
         internal JSONData(string aData, Kind kind)

@@ -1,4 +1,4 @@
-// Stand-in for TextMesh Pro's TMP_Text, TextMeshPro, TextMeshProUGUI and TextContainer (no engine here, nothing is drawn): text and style values; sizes measured as a plain font would.
+// Stand-in for TextMesh Pro's TMP_Text, TextMeshPro and TextContainer (no engine here, nothing is drawn): text and style values; sizes measured as a plain font would.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -116,13 +116,10 @@ namespace TMPro
 		}
 	}
 
-	public class TextMeshProUGUI : TMP_Text { }
-
 	[RequireComponent(typeof(RectTransform))]
 	public class TextContainer : MonoBehaviour
 	{
 		public float width { get; set; } = 20f;
 		public float height { get; set; } = 5f;
-		public Vector2 size { get { return new Vector2(width, height); } set { width = value.x; height = value.y; } }
 	}
 }

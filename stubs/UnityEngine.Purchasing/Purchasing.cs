@@ -150,11 +150,6 @@ namespace UnityEngine.Purchasing
             this.products = products;
         }
 
-        public Product[] all
-        {
-            get { return products; }
-        }
-
         public Product WithID(string id)
         {
             foreach (Product p in products)

@@ -9,7 +9,6 @@ namespace UnityEngine.UI
 		public Color color { get; set; } = Color.white;
 		public bool raycastTarget { get; set; } = true;
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-		public virtual bool IsActive() { return isActiveAndEnabled; }
 	}
 
 	public abstract class MaskableGraphic : Graphic { }
@@ -22,6 +21,5 @@ namespace UnityEngine.UI
 	public class Text : MaskableGraphic
 	{
 		public string text { get; set; } = "";
-		public int fontSize { get; set; } = 14;
 	}
 }

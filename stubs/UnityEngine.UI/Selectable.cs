@@ -7,21 +7,6 @@ namespace UnityEngine.UI
 	public class Selectable : MonoBehaviour
 	{
 		public bool interactable { get; set; } = true;
-
-		public virtual bool IsActive() { return isActiveAndEnabled; }
-
-		// interactable, and no CanvasGroup above says otherwise
-		public virtual bool IsInteractable()
-		{
-			if (!interactable) return false;
-			for (var t = transform; !(t is null); t = t.parent)
-				foreach (var g in t.gameObject.GetComponents<CanvasGroup>())
-				{
-					if (g.enabled && !g.interactable) return false;
-					if (g.enabled && g.ignoreParentGroups) return true;
-				}
-			return true;
-		}
 	}
 
 	public class Button : Selectable
@@ -52,7 +37,5 @@ namespace UnityEngine.UI
 				onValueChanged.Invoke(value);
 			}
 		}
-
-		public void SetIsOnWithoutNotify(bool value) { _isOn = value; }
 	}
 }

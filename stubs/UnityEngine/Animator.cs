@@ -35,7 +35,6 @@ namespace UnityEngine
 
 		public void Play(string stateName) { Play(stateName, -1); }
 		public void Play(string stateName, int layer) { _state = stateName ?? ""; }
-		public void Play(string stateName, int layer, float normalizedTime) { Play(stateName, layer); }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(_state); }
 

@@ -19,10 +19,6 @@ namespace UnityEngine
 		internal override void SetName(string value) { if (_gameObject is null) _name = value; else _gameObject.name = value; }
 
 		public T GetComponent<T>() { return _gameObject is null ? default(T) : _gameObject.GetComponent<T>(); }
-		public Component GetComponent(System.Type type) { return _gameObject?.GetComponent(type); }
-		public T[] GetComponents<T>() { return _gameObject?.GetComponents<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive = false) { return _gameObject is null ? default(T) : _gameObject.GetComponentInChildren<T>(includeInactive); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return _gameObject?.GetComponentsInChildren<T>(includeInactive); }
 	}
 
 	public class Behaviour : Component
@@ -53,12 +49,6 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine)
 		{
 			if (!(routine is null) && ReferenceEquals(routine.owner, this)) routine.done = true;
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (var co in Engine.coroutines)
-				if (ReferenceEquals(co.owner, this) && co.routine == routine) co.done = true;
 		}
 
 		public void StopAllCoroutines() { Engine.StopCoroutines(this); }

@@ -5,15 +5,11 @@ namespace UnityEngine
 	{
 		float _volume = 1f;
 		public float volume { get { return _volume; } set { _volume = Mathf.Clamp01(value); } }
-		public bool mute { get; set; }
 	}
 
 	public sealed class CanvasGroup : Behaviour
 	{
 		float _alpha = 1f;
 		public float alpha { get { return _alpha; } set { _alpha = Mathf.Clamp01(value); } }
-		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
-		public bool ignoreParentGroups { get; set; }
 	}
 }

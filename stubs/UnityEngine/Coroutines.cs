@@ -32,7 +32,6 @@ namespace UnityEngine
 		bool _isDone;
 
 		public bool isDone { get { return _isDone; } }
-		public float progress { get { return _isDone ? 1f : 0f; } }
 		public event Action<AsyncOperation> completed;
 
 		internal void Complete()

@@ -25,13 +25,7 @@ namespace UnityEngine
 			Engine.objects.Add(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (var t in components) AddComponent(t);
-		}
-
 		public Transform transform { get { return _transform; } }
-		public GameObject gameObject { get { return this; } }
 		public bool activeSelf { get { return _activeSelf; } }
 
 		public bool activeInHierarchy
@@ -44,16 +38,6 @@ namespace UnityEngine
 					if (!go._activeSelf || go.assetRoot || go.destroyed) return false;
 				}
 				return true;
-			}
-		}
-
-		internal bool inScene
-		{
-			get
-			{
-				var t = _transform;
-				while (!(t._parent is null)) t = t._parent;
-				return !t.gameObject.assetRoot;
 			}
 		}
 
@@ -86,9 +70,8 @@ namespace UnityEngine
 				return _transform;
 			if (wire)
 				foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
-					foreach (var need in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-						if (!(need is null) && GetComponent(need) is null)
-							AddComponent(need, true);
+					if (GetComponent(req.m_Type0) is null)
+						AddComponent(req.m_Type0, true);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObject = this;
 			components.Add(c);
@@ -125,36 +108,6 @@ namespace UnityEngine
 			foreach (var c in components)
 				if (!c.destroyed && type.IsInstanceOfType(c)) return c;
 			return null;
-		}
-
-		public T[] GetComponents<T>()
-		{
-			var list = new List<T>();
-			foreach (var c in components)
-				if (!c.destroyed && c is T t) list.Add(t);
-			return list.ToArray();
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			var all = GetComponentsInChildren<T>(includeInactive);
-			return all.Length > 0 ? all[0] : default(T);
-		}
-
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-		{
-			var list = new List<T>();
-			collect(this, includeInactive, list);
-			return list.ToArray();
-		}
-
-		static void collect<T>(GameObject go, bool includeInactive, List<T> list)
-		{
-			if (!includeInactive && !go.activeInHierarchy) return;
-			foreach (var c in go.components)
-				if (!c.destroyed && c is T t) list.Add(t);
-			foreach (var child in go._transform._children)
-				collect(child.gameObject, includeInactive, list);
 		}
 
 		// "name" finds any active object so named; "a/b/c" an active c under b under a (a anywhere); "/a/b" wants a at the root.

@@ -45,7 +45,6 @@ namespace UnityEngine
 		}
 
 		public static int touchCount { get { return current.Length; } }
-		public static Touch[] touches { get { return (Touch[])current.Clone(); } }
 
 		public static Touch GetTouch(int index)
 		{
@@ -54,17 +53,6 @@ namespace UnityEngine
 		}
 
 		public static Vector3 mousePosition { get { return mouse; } }
-
-		// Button 0 is simulated from the touches, as Unity does on a phone.
-		public static bool GetMouseButtonDown(int button) { return button == 0 && any(TouchPhase.Began); }
-		public static bool GetMouseButtonUp(int button) { return button == 0 && (any(TouchPhase.Ended) || any(TouchPhase.Canceled)); }
-		public static bool GetMouseButton(int button) { return button == 0 && (any(TouchPhase.Began) || any(TouchPhase.Moved) || any(TouchPhase.Stationary)); }
-
-		static bool any(TouchPhase phase)
-		{
-			foreach (var t in current) if (t.phase == phase) return true;
-			return false;
-		}
 
 		internal static void BeginFrame()
 		{

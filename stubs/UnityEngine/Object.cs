@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Object (no engine here): name, instance id, Unity's "destroyed equals null", Destroy, DontDestroyOnLoad, Instantiate.
+// Stand-in for UnityEngine.Object (no engine here): name, Unity's "destroyed equals null", Destroy, DontDestroyOnLoad, Instantiate.
 using System;
 using System.Collections.Generic;
 
@@ -20,8 +20,6 @@ namespace UnityEngine
 		internal virtual string GetName() { return _name; }
 		internal virtual void SetName(string value) { _name = value; }
 
-		public int GetInstanceID() { return _id; }
-
 		// Unity compares with null as "destroyed or never there".
 		internal static bool IsAlive(Object o) { return !(o is null) && !o.destroyed; }
 
@@ -35,8 +33,6 @@ namespace UnityEngine
 		}
 
 		public static bool operator !=(Object x, Object y) { return !(x == y); }
-
-		public static implicit operator bool(Object exists) { return IsAlive(exists); }
 
 		public override bool Equals(object other)
 		{
@@ -56,23 +52,10 @@ namespace UnityEngine
 			else Engine.DestroyNow(obj);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (!(obj is null)) Engine.DestroyNow(obj);
-		}
-
 		// No scenes are loaded or unloaded here, so every object already survives.
 		public static void DontDestroyOnLoad(Object target) { }
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			var copy = Instantiate(original);
-			var go = copy is GameObject g ? g : (copy as Component)?.gameObject;
-			if (!(go is null)) go.transform.SetParent(parent, false);
-			return copy;
-		}
 
 		public static Object Instantiate(Object original)
 		{

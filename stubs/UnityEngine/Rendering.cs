@@ -34,14 +34,9 @@ namespace UnityEngine
 		internal override Object CloneAsset() { return new Material(this); }
 
 		public float GetFloat(int nameID) { return floats.TryGetValue(nameID, out var v) ? v : 0f; }
-		public float GetFloat(string name) { return GetFloat(Shader.PropertyToID(name)); }
 		public void SetFloat(int nameID, float value) { floats[nameID] = value; }
-		public void SetFloat(string name, float value) { SetFloat(Shader.PropertyToID(name), value); }
 		public Color GetColor(int nameID) { return colors.TryGetValue(nameID, out var v) ? v : Color.clear; }
-		public Color GetColor(string name) { return GetColor(Shader.PropertyToID(name)); }
 		public void SetColor(int nameID, Color value) { colors[nameID] = value; }
-		public void SetColor(string name, Color value) { SetColor(Shader.PropertyToID(name), value); }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 	}
 
 	public class Renderer : Component
@@ -49,7 +44,6 @@ namespace UnityEngine
 		Material _material;
 		[System.NonSerialized] bool _ownMaterial; // a copy made by Instantiate shares the material, not its ownership
 
-		public bool enabled { get; set; } = true;
 		public string sortingLayerName { get; set; } = "Default";
 		public int sortingOrder { get; set; }
 
@@ -81,9 +75,6 @@ namespace UnityEngine
 	{
 		static readonly string[] builtin = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
 
-		public int value { get; set; }
-
 		public static int NameToLayer(string layerName) { return layerName is null ? -1 : System.Array.IndexOf(builtin, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < builtin.Length ? builtin[layer] ?? "" : ""; }
 	}
 }

@@ -14,8 +14,6 @@ namespace UnityEngine
 
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
-
 		// TextAsset and Texture2D come from their file (null when there is none); GameObject, components and
 		// other assets (Material, TMP_FontAsset ...) are blank placeholders of that name. The same path gives the same asset.
 		public static Object Load(string path, Type systemTypeInstance)
@@ -91,8 +89,6 @@ namespace UnityEngine
 		public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { _bytes = bytes; }
 
-		public byte[] bytes { get { return (byte[])_bytes.Clone(); } }
-
 		// UTF-8, without a byte order mark
 		public string text
 		{
@@ -108,6 +104,5 @@ namespace UnityEngine
 
 	public class ScriptableObject : Object
 	{
-		public static T CreateInstance<T>() where T : ScriptableObject { return (T)Activator.CreateInstance(typeof(T), true); }
 	}
 }

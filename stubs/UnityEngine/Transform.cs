@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Transform and RectTransform (no engine here): hierarchy, local/world position, rotation, scale, LookAt, Find; UI anchors and offsets.
+// Stand-in for UnityEngine's Transform and RectTransform (no engine here): hierarchy, local/world position, rotation, scale, LookAt; UI anchors and offsets.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -15,27 +15,9 @@ namespace UnityEngine
 
 		internal Transform() { }
 
-		public Transform parent
-		{
-			get { return _parent; }
-			set { SetParent(value); }
-		}
-
-		public Transform root
-		{
-			get
-			{
-				var t = this;
-				while (!(t._parent is null)) t = t._parent;
-				return t;
-			}
-		}
-
 		public int childCount { get { return _children.Count; } }
 
 		public Transform GetChild(int index) { return _children[index]; }
-
-		public int GetSiblingIndex() { return _parent is null ? 0 : _parent._children.IndexOf(this); }
 
 		public void SetParent(Transform p) { SetParent(p, true); }
 
@@ -100,12 +82,6 @@ namespace UnityEngine
 			set { _localRotation = Quaternion.Euler(value); _eulerHint = value; }
 		}
 
-		public Vector3 eulerAngles
-		{
-			get { return _parent is null ? localEulerAngles : rotation.eulerAngles; }
-			set { rotation = Quaternion.Euler(value); }
-		}
-
 		public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 
 		public Vector3 InverseTransformPoint(Vector3 p)
@@ -115,28 +91,11 @@ namespace UnityEngine
 			return new Vector3(div(local.x, s.x), div(local.y, s.y), div(local.z, s.z));
 		}
 
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			var forward = worldPosition - position;
 			if (forward.sqrMagnitude < 1e-10f) return;
 			rotation = Quaternion.LookRotation(forward, worldUp);
-		}
-
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-
-		// Path of child names; finds inactive children too.
-		public Transform Find(string n)
-		{
-			if (n is null) return null;
-			var parts = n.Split('/');
-			foreach (var child in _children)
-			{
-				var found = Match(child, parts, 0, false);
-				if (!(found is null)) return found;
-			}
-			return null;
 		}
 
 		internal static Transform Match(Transform t, string[] parts, int i, bool activeOnly)

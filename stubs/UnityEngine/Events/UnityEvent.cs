@@ -7,7 +7,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 
 	public abstract class UnityEventBase
 	{
@@ -15,8 +14,6 @@ namespace UnityEngine.Events
 
 		internal void add(Delegate call) { if (!(call is null)) listeners.Add(call); }
 		internal void remove(Delegate call) { listeners.RemoveAll(d => d.Equals(call)); }
-
-		public void RemoveAllListeners() { listeners.Clear(); }
 
 		// Listeners added or removed while it fires count from the next Invoke.
 		internal Delegate[] snapshot() { return listeners.ToArray(); }
@@ -36,13 +33,5 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call) { add(call); }
 		public void RemoveListener(UnityAction<T0> call) { remove(call); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> d in snapshot()) d(arg0); }
-	}
-
-	[Serializable]
-	public class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) { add(call); }
-		public void RemoveListener(UnityAction<T0, T1> call) { remove(call); }
-		public void Invoke(T0 arg0, T1 arg1) { foreach (UnityAction<T0, T1> d in snapshot()) d(arg0, arg1); }
 	}
 }

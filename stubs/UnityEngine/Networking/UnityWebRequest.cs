@@ -7,12 +7,9 @@ namespace UnityEngine.Networking
 {
 	public class UnityWebRequest : IDisposable
 	{
-		public const string kHttpVerbGET = "GET";
-
 		internal int sentFrame;
 		UnityWebRequestAsyncOperation _operation;
 
-		public UnityWebRequest() { }
 		public UnityWebRequest(string url) { this.url = url; }
 
 		public static UnityWebRequest Get(string uri)
@@ -21,7 +18,6 @@ namespace UnityEngine.Networking
 		}
 
 		public string url { get; set; }
-		public string method { get { return kHttpVerbGET; } }
 		public DownloadHandler downloadHandler { get; set; }
 		public bool isDone { get; private set; }
 		public bool isNetworkError { get; private set; }
@@ -99,7 +95,6 @@ namespace UnityEngine.Networking
 
 		internal void receive(byte[] data) { _data = data; }
 
-		public bool isDone { get { return !(_data is null); } }
 		public byte[] data { get { return _data; } }
 
 		// UTF-8, without a byte order mark
