@@ -25,20 +25,27 @@ namespace AudienceNetwork
     public delegate void FBRewardedVideoAdBridgeCallback();
     public delegate void FBRewardedVideoAdBridgeErrorCallback(string error);
 
-    // What the three ad kinds share: the AdHandler of the registered GameObject (callbacks run there, so none arrive
-    // without Register or after the GameObject is destroyed) and Dispose (no callback after it).
-    internal sealed class AdCore
+    // What the three ad kinds share: the placement, the AdHandler of the registered GameObject (callbacks run there,
+    // so none arrive without Register or after the GameObject is destroyed) and Dispose (no callback after it).
+    public abstract class AdBase : IDisposable
     {
         private AdHandler handler;
         private bool disposed;
         internal bool loaded;
 
-        internal void Register(GameObject gameObject)
+        public string PlacementId { get; }
+
+        protected AdBase(string placementId)
+        {
+            PlacementId = placementId;
+        }
+
+        public void Register(GameObject gameObject)
         {
             handler = gameObject.AddComponent<AdHandler>();
         }
 
-        internal void Dispose()
+        public void Dispose()
         {
             disposed = true;
             loaded = false;
@@ -54,25 +61,10 @@ namespace AudienceNetwork
         }
     }
 
-    public class AdView : IDisposable
+    public class AdView : AdBase
     {
-        private readonly AdCore core = new AdCore();
-
-        public string PlacementId { get; }
-
-        public void Register(GameObject gameObject)
+        public AdView(string placementId, AdSize size) : base(placementId)
         {
-            core.Register(gameObject);
-        }
-
-        public void Dispose()
-        {
-            core.Dispose();
-        }
-
-        public AdView(string placementId, AdSize size)
-        {
-            PlacementId = placementId;
         }
 
         public FBAdViewBridgeCallback AdViewDidLoad { get; set; }
@@ -81,9 +73,9 @@ namespace AudienceNetwork
 
         public void LoadAd()
         {
-            core.Post(() =>
+            Post(() =>
             {
-                core.loaded = true;
+                loaded = true;
                 AdViewDidLoad?.Invoke();
             });
         }
@@ -91,29 +83,14 @@ namespace AudienceNetwork
         // Nothing is drawn here; true when the banner is loaded.
         public bool Show(AdPosition position)
         {
-            return core.loaded;
+            return loaded;
         }
     }
 
-    public class InterstitialAd : IDisposable
+    public class InterstitialAd : AdBase
     {
-        private readonly AdCore core = new AdCore();
-
-        public string PlacementId { get; }
-
-        public void Register(GameObject gameObject)
+        public InterstitialAd(string placementId) : base(placementId)
         {
-            core.Register(gameObject);
-        }
-
-        public void Dispose()
-        {
-            core.Dispose();
-        }
-
-        public InterstitialAd(string placementId)
-        {
-            PlacementId = placementId;
         }
 
         public FBInterstitialAdBridgeCallback InterstitialAdDidLoad { get; set; }
@@ -124,9 +101,9 @@ namespace AudienceNetwork
 
         public void LoadAd()
         {
-            core.Post(() =>
+            Post(() =>
             {
-                core.loaded = true;
+                loaded = true;
                 InterstitialAdDidLoad?.Invoke();
             });
         }
@@ -134,32 +111,17 @@ namespace AudienceNetwork
         // A loaded ad shows once and closes on the next frame; false (nothing happens) when not loaded.
         public bool Show()
         {
-            if (!core.loaded) return false;
-            core.loaded = false;
-            core.Post(() => InterstitialAdDidClose?.Invoke());
+            if (!loaded) return false;
+            loaded = false;
+            Post(() => InterstitialAdDidClose?.Invoke());
             return true;
         }
     }
 
-    public class RewardedVideoAd : IDisposable
+    public class RewardedVideoAd : AdBase
     {
-        private readonly AdCore core = new AdCore();
-
-        public string PlacementId { get; }
-
-        public void Register(GameObject gameObject)
+        public RewardedVideoAd(string placementId) : base(placementId)
         {
-            core.Register(gameObject);
-        }
-
-        public void Dispose()
-        {
-            core.Dispose();
-        }
-
-        public RewardedVideoAd(string placementId)
-        {
-            PlacementId = placementId;
         }
 
         public FBRewardedVideoAdBridgeCallback RewardedVideoAdDidLoad { get; set; }
@@ -172,9 +134,9 @@ namespace AudienceNetwork
 
         public void LoadAd()
         {
-            core.Post(() =>
+            Post(() =>
             {
-                core.loaded = true;
+                loaded = true;
                 RewardedVideoAdDidLoad?.Invoke();
             });
         }
@@ -183,12 +145,12 @@ namespace AudienceNetwork
         // false (nothing happens) when not loaded.
         public bool Show()
         {
-            if (!core.loaded) return false;
-            core.loaded = false;
-            core.Post(() =>
+            if (!loaded) return false;
+            loaded = false;
+            Post(() =>
             {
                 RewardedVideoAdWillLogImpression?.Invoke();
-                core.Post(() => RewardedVideoAdDidClose?.Invoke());
+                Post(() => RewardedVideoAdDidClose?.Invoke());
             });
             return true;
         }
