@@ -129,7 +129,7 @@ namespace Tests
 			Assert.Contains("Store/PowerupsAndLeavesDialog/BuyLeafs", After(o, "> show"));
 			var save = run.ReadData("save.json");
 			Assert.Contains("\"leafNum\":11", save);
-			Assert.DoesNotContain("\"lastLeafAdTime\":\"0001", save);
+			Assert.DoesNotContain("\"lastLeafAdTime\":\"" + DateTime.MinValue.ToString() + "\"", save);
 		}
 
 		[Fact]

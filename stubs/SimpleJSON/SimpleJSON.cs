@@ -281,6 +281,12 @@ namespace SimpleJSON
             m_Kind = Kind.Bool;
         }
 
+        public JSONData(int aData)
+        {
+            m_Data = aData.ToString(CultureInfo.InvariantCulture);
+            m_Kind = Kind.Number;
+        }
+
         internal JSONData(string aData, Kind kind)
         {
             m_Data = aData;

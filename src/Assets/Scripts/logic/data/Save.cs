@@ -1,206 +1,249 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
-using System.Text.Json.Nodes;
 using BBGamelib;
+using SimpleJSON;
 
 namespace valvidor.piggy.carrot.logic.data
 {
-	/** @brief 玩家存档 (save.json in Application.persistentDataPath)
-	 
-	 */
-	public class Save
-	{
-		static readonly Save _Instance = new Save();
+    /** @brief 玩家存档 (save.json in Application.persistentDataPath)
+     
+     */
+    public class Save
+    {
+        static readonly Save _Instance = new Save();
 
-		public static Save Instance
-		{
-			get { return _Instance; }
-		}
+        public static Save Instance
+        {
+            get { return _Instance; }
+        }
 
-		public int energyNum;
-		public DateTime energyTime;
-		public bool isUnlimitedEnergy;
-		public bool isSuperiorBundleSold;
-		public bool hasPaidAction;
-		public int leafNum;
-		public int itemFireballNum;
-		public int itemWoodNum;
-		public int itemShieldNum;
-		public int itemFrostNum;
-		public DateTime lastLeafAdTime;
-		public DateTime lastEnergyAdTime;
-		public int lastPlayStage;
-		public utHash<int, int> scores;
-		public List<int> unlockStages;
-		public List<string> tookStageBonuses;
+        public int energyNum;
+        public DateTime energyTime;
+        public bool isUnlimitedEnergy;
+        public bool isSuperiorBundleSold;
+        public bool hasPaidAction;
+        public int leafNum;
+        public int itemFireballNum;
+        public int itemWoodNum;
+        public int itemShieldNum;
+        public int itemFrostNum;
+        public DateTime lastLeafAdTime;
+        public DateTime lastEnergyAdTime;
+        public int lastPlayStage;
+        public utHash<int, int> scores;
+        public List<int> unlockStages;
+        public List<string> tookStageBonuses;
 
-		Save()
-		{
-			reset();
-		}
+        Save()
+        {
+            reset();
+        }
 
-		static string FilePath
-		{
-			get { return Path.Combine(UnityEngine.Application.persistentDataPath, "save.json"); }
-		}
+        static string FilePath
+        {
+            get { return UnityEngine.Application.persistentDataPath + "/save.json"; }
+        }
 
-		void reset()
-		{
-			energyNum = Config.EnergyMaxNum;
-			energyTime = DateTime.UtcNow;
-			isUnlimitedEnergy = false;
-			isSuperiorBundleSold = false;
-			hasPaidAction = false;
-			leafNum = 0;
-			itemFireballNum = 0;
-			itemWoodNum = 0;
-			itemShieldNum = 0;
-			itemFrostNum = 0;
-			lastLeafAdTime = DateTime.MinValue;
-			lastEnergyAdTime = DateTime.MinValue;
-			lastPlayStage = 0;
-			scores = new utHash<int, int>();
-			unlockStages = new List<int>();
-			tookStageBonuses = new List<string>();
-		}
+        void reset()
+        {
+            energyNum = Config.EnergyMaxNum;
+            energyTime = DateTime.UtcNow;
+            isUnlimitedEnergy = false;
+            isSuperiorBundleSold = false;
+            hasPaidAction = false;
+            leafNum = 0;
+            itemFireballNum = 0;
+            itemWoodNum = 0;
+            itemShieldNum = 0;
+            itemFrostNum = 0;
+            lastLeafAdTime = DateTime.MinValue;
+            lastEnergyAdTime = DateTime.MinValue;
+            lastPlayStage = 0;
+            scores = new utHash<int, int>();
+            unlockStages = new List<int>();
+            tookStageBonuses = new List<string>();
+        }
 
-		public void loadSave()
-		{
-			reset();
+        public void loadSave()
+        {
+            reset();
 
-			string path = FilePath;
-			string text = File.Exists(path) ? File.ReadAllText(path) : null;
-			if (string.IsNullOrEmpty(text))
-			{
-				writeSave();
-			}
-			else
-			{
-				try
-				{
-					read(JsonNode.Parse(text).AsObject());
-				}
-				catch (Exception e)
-				{
-					UnityEngine.Debug.LogWarning("[Save loadSave] " + path + " is broken, starting anew: " + e.Message);
-					reset();
-				}
-			}
+            string fileData = FileUtils.ReadTextFileFromExternal(FilePath);
+            if (!string.IsNullOrEmpty(fileData))
+            {
+                var data = JSON.Parse(fileData);
+                JSONNode en = data["energyNum"];
+                if (en != null)
+                {
+                    energyNum = en.AsInt;
+                }
 
-			NSNotificationCenter.defaultCenter.removeObserver(this);
-			NSNotificationCenter.defaultCenter.addObserver(this, onAppExit, AppDelegate.EVENT_APP_EXIT);
-		}
+                // times are UTC; one written with its zone ("...Z") stays UTC (RoundtripKind)
+                JSONNode et = data["energyTime"];
+                if (et != null)
+                {
+                    if (!string.IsNullOrEmpty(et.Value))
+                    {
+                        energyTime = DateTime.Parse(et.Value, null, DateTimeStyles.RoundtripKind);
+                    }
+                }
 
-		public void writeSave()
-		{
-			JsonObject data = new JsonObject();
-			data["energyNum"] = energyNum;
-			data["energyTime"] = energyTime.ToString("o", CultureInfo.InvariantCulture);
-			data["isUnlimitedEnergy"] = isUnlimitedEnergy;
-			data["isSuperiorBundleSold"] = isSuperiorBundleSold;
-			data["hasPaidAction"] = hasPaidAction;
-			data["leafNum"] = leafNum;
-			data["itemFireballNum"] = itemFireballNum;
-			data["itemWoodNum"] = itemWoodNum;
-			data["itemShieldNum"] = itemShieldNum;
-			data["itemFrostNum"] = itemFrostNum;
-			data["lastLeafAdTime"] = lastLeafAdTime.ToString("o", CultureInfo.InvariantCulture);
-			data["lastEnergyAdTime"] = lastEnergyAdTime.ToString("o", CultureInfo.InvariantCulture);
-			data["lastPlayStage"] = lastPlayStage;
+                JSONNode iue = data["isUnlimitedEnergy"];
+                if (iue != null)
+                {
+                    isUnlimitedEnergy = iue.AsBool;
+                }
 
-			JsonObject scoresData = new JsonObject();
-			foreach (int level in scores.Keys)
-			{
-				scoresData[level.ToString(CultureInfo.InvariantCulture)] = scores[level];
-			}
-			data["scores"] = scoresData;
+                JSONNode isbs = data["isSuperiorBundleSold"];
+                if (isbs != null)
+                {
+                    isSuperiorBundleSold = isbs.AsBool;
+                }
 
-			JsonArray stagesData = new JsonArray();
-			foreach (int stage in unlockStages)
-			{
-				stagesData.Add(stage);
-			}
-			data["unlockStages"] = stagesData;
+                JSONNode hpa = data["hasPaidAction"];
+                if (hpa != null)
+                {
+                    hasPaidAction = hpa.AsBool;
+                }
 
-			JsonArray bonusesData = new JsonArray();
-			foreach (string bonus in tookStageBonuses)
-			{
-				bonusesData.Add(bonus);
-			}
-			data["tookStageBonuses"] = bonusesData;
+                JSONNode ln = data["leafNum"];
+                if (ln != null)
+                {
+                    leafNum = ln.AsInt;
+                }
 
-			string path = FilePath;
-			Directory.CreateDirectory(Path.GetDirectoryName(path));
-			File.WriteAllText(path, data.ToJsonString());
-		}
+                JSONNode ifn = data["itemFireballNum"];
+                if (ifn != null)
+                {
+                    itemFireballNum = ifn.AsInt;
+                }
 
-		void read(JsonObject data)
-		{
-			energyNum = readInt(data, "energyNum", energyNum);
-			energyTime = readTime(data, "energyTime", energyTime);
-			isUnlimitedEnergy = readBool(data, "isUnlimitedEnergy", isUnlimitedEnergy);
-			isSuperiorBundleSold = readBool(data, "isSuperiorBundleSold", isSuperiorBundleSold);
-			hasPaidAction = readBool(data, "hasPaidAction", hasPaidAction);
-			leafNum = readInt(data, "leafNum", leafNum);
-			itemFireballNum = readInt(data, "itemFireballNum", itemFireballNum);
-			itemWoodNum = readInt(data, "itemWoodNum", itemWoodNum);
-			itemShieldNum = readInt(data, "itemShieldNum", itemShieldNum);
-			itemFrostNum = readInt(data, "itemFrostNum", itemFrostNum);
-			lastLeafAdTime = readTime(data, "lastLeafAdTime", lastLeafAdTime);
-			lastEnergyAdTime = readTime(data, "lastEnergyAdTime", lastEnergyAdTime);
-			lastPlayStage = readInt(data, "lastPlayStage", lastPlayStage);
+                JSONNode iwn = data["itemWoodNum"];
+                if (iwn != null)
+                {
+                    itemWoodNum = iwn.AsInt;
+                }
 
-			JsonObject scoresData = data["scores"] as JsonObject;
-			if (scoresData != null)
-			{
-				foreach (KeyValuePair<string, JsonNode> kv in scoresData)
-				{
-					scores[int.Parse(kv.Key, CultureInfo.InvariantCulture)] = kv.Value.GetValue<int>();
-				}
-			}
+                JSONNode isn = data["itemShieldNum"];
+                if (isn != null)
+                {
+                    itemShieldNum = isn.AsInt;
+                }
 
-			JsonArray stagesData = data["unlockStages"] as JsonArray;
-			if (stagesData != null)
-			{
-				foreach (JsonNode stage in stagesData)
-				{
-					unlockStages.Add(stage.GetValue<int>());
-				}
-			}
+                JSONNode ifrn = data["itemFrostNum"];
+                if (ifrn != null)
+                {
+                    itemFrostNum = ifrn.AsInt;
+                }
 
-			JsonArray bonusesData = data["tookStageBonuses"] as JsonArray;
-			if (bonusesData != null)
-			{
-				foreach (JsonNode bonus in bonusesData)
-				{
-					tookStageBonuses.Add(bonus.GetValue<string>());
-				}
-			}
-		}
+                JSONNode llat = data["lastLeafAdTime"];
+                if (llat != null)
+                {
+                    if (!string.IsNullOrEmpty(llat.Value))
+                    {
+                        lastLeafAdTime = DateTime.Parse(llat.Value, null, DateTimeStyles.RoundtripKind);
+                    }
+                }
 
-		static int readInt(JsonObject data, string key, int defaultValue)
-		{
-			JsonNode node = data[key];
-			return node == null ? defaultValue : node.GetValue<int>();
-		}
+                JSONNode leat = data["lastEnergyAdTime"];
+                if (leat != null)
+                {
+                    if (!string.IsNullOrEmpty(leat.Value))
+                    {
+                        lastEnergyAdTime = DateTime.Parse(leat.Value, null, DateTimeStyles.RoundtripKind);
+                    }
+                }
 
-		static bool readBool(JsonObject data, string key, bool defaultValue)
-		{
-			JsonNode node = data[key];
-			return node == null ? defaultValue : node.GetValue<bool>();
-		}
+                JSONNode lps = data["lastPlayStage"];
+                if (lps != null)
+                {
+                    lastPlayStage = lps.AsInt;
+                }
 
-		static DateTime readTime(JsonObject data, string key, DateTime defaultValue)
-		{
-			JsonNode node = data[key];
-			return node == null ? defaultValue : DateTime.Parse(node.GetValue<string>(), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
-		}
+                // scores  {level: score}
+                JSONNode scoresData = data["scores"];
+                if (scoresData != null)
+                {
+                    IEnumerator<string> it = scoresData.Keys.GetEnumerator();
+                    while (it.MoveNext())
+                    {
+                        string levelStr = it.Current;
+                        scores[int.Parse(levelStr)] = scoresData[levelStr].AsInt;
+                    }
+                }
 
-		void onAppExit(NSNotification notification)
-		{
-			writeSave();
-		}
-	}
+                JSONNode stagesData = data["unlockStages"];
+                if (stagesData != null)
+                {
+                    for (int i = 0; i < stagesData.Count; i++)
+                    {
+                        unlockStages.Add(stagesData[i].AsInt);
+                    }
+                }
+
+                JSONNode bonusesData = data["tookStageBonuses"];
+                if (bonusesData != null)
+                {
+                    for (int i = 0; i < bonusesData.Count; i++)
+                    {
+                        tookStageBonuses.Add(bonusesData[i].Value);
+                    }
+                }
+            }
+            else
+            {
+                writeSave();
+            }
+
+            NSNotificationCenter.defaultCenter.removeObserver(this);
+            NSNotificationCenter.defaultCenter.addObserver(this, onAppExit, AppDelegate.EVENT_APP_EXIT);
+        }
+
+        public void writeSave()
+        {
+            JSONNode allData = new JSONClass();
+            allData["energyNum"] = new JSONData(energyNum);
+            allData["energyTime"] = energyTime.ToString();
+            allData["isUnlimitedEnergy"] = new JSONData(isUnlimitedEnergy);
+            allData["isSuperiorBundleSold"] = new JSONData(isSuperiorBundleSold);
+            allData["hasPaidAction"] = new JSONData(hasPaidAction);
+            allData["leafNum"] = new JSONData(leafNum);
+            allData["itemFireballNum"] = new JSONData(itemFireballNum);
+            allData["itemWoodNum"] = new JSONData(itemWoodNum);
+            allData["itemShieldNum"] = new JSONData(itemShieldNum);
+            allData["itemFrostNum"] = new JSONData(itemFrostNum);
+            allData["lastLeafAdTime"] = lastLeafAdTime.ToString();
+            allData["lastEnergyAdTime"] = lastEnergyAdTime.ToString();
+            allData["lastPlayStage"] = new JSONData(lastPlayStage);
+
+            JSONNode scoresData = new JSONClass();
+            foreach (int level in scores.Keys)
+            {
+                scoresData[level.ToString()] = new JSONData(scores[level]);
+            }
+            allData["scores"] = scoresData;
+
+            JSONNode stagesData = new JSONArray();
+            for (int i = 0; i < unlockStages.Count; i++)
+            {
+                stagesData.Add(new JSONData(unlockStages[i]));
+            }
+            allData["unlockStages"] = stagesData;
+
+            JSONNode bonusesData = new JSONArray();
+            for (int i = 0; i < tookStageBonuses.Count; i++)
+            {
+                bonusesData.Add(tookStageBonuses[i]);
+            }
+            allData["tookStageBonuses"] = bonusesData;
+
+            FileUtils.WriteToFile(FilePath, allData.ToString());
+        }
+
+        void onAppExit(NSNotification notification)
+        {
+            writeSave();
+        }
+    }
 }
