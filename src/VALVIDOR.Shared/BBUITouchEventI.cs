@@ -1,10 +1,8 @@
-namespace VALVIDOR.Shared
-{
+namespace VALVIDOR.Shared {
 	/// <summary>
 	/// 触摸控件的状态
 	/// </summary>
-	public enum kBBUITouchState
-	{
+	public enum kBBUITouchState {
 		waiting,
 		trackingTouch,
 	}
@@ -12,8 +10,7 @@ namespace VALVIDOR.Shared
 	/// <summary>
 	/// 触摸事件，触摸开始、结束或取消时被调用
 	/// </summary>
-	public interface BBUITouchEventI
-	{
+	public interface BBUITouchEventI {
 		void call();
 	}
 }
