@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using BBGamelib;
 using SimpleJSON;
 
@@ -79,13 +78,12 @@ namespace valvidor.piggy.carrot.logic.data
                     energyNum = en.AsInt;
                 }
 
-                // times are UTC; one written with its zone ("...Z") stays UTC (RoundtripKind)
                 JSONNode et = data["energyTime"];
                 if (et != null)
                 {
                     if (!string.IsNullOrEmpty(et.Value))
                     {
-                        energyTime = DateTime.Parse(et.Value, null, DateTimeStyles.RoundtripKind);
+                        energyTime = DateTime.Parse(et.Value);
                     }
                 }
 
@@ -142,7 +140,7 @@ namespace valvidor.piggy.carrot.logic.data
                 {
                     if (!string.IsNullOrEmpty(llat.Value))
                     {
-                        lastLeafAdTime = DateTime.Parse(llat.Value, null, DateTimeStyles.RoundtripKind);
+                        lastLeafAdTime = DateTime.Parse(llat.Value);
                     }
                 }
 
@@ -151,7 +149,7 @@ namespace valvidor.piggy.carrot.logic.data
                 {
                     if (!string.IsNullOrEmpty(leat.Value))
                     {
-                        lastEnergyAdTime = DateTime.Parse(leat.Value, null, DateTimeStyles.RoundtripKind);
+                        lastEnergyAdTime = DateTime.Parse(leat.Value);
                     }
                 }
 
