@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests
 {
 	// Playing a level (issue 6): PMain.Go, tips, moving, gravity, win, game over, pause, restart, next level, exit.
-	// Cell (c,r) (r from the bottom) is at window (481+87c, 123+87r) on level 2 and (351+87c, 123+87r) on level 3 (show).
+	// Cell (c,r) (r from the bottom) is at window (481+87(c-4), 123+87r) on level 2 and (351+87(c-4), 123+87r) on level 3 (show).
 	[Collection("InProcess")]
 	public class PlayingTests : IDisposable
 	{
@@ -53,9 +53,9 @@ namespace Tests
 			Assert.Contains("gui AppDelegate/gui/Loading", gate);
 			var level = o.Substring(o.IndexOf("Analytics: GamePlay level=1"));
 			Assert.Contains(P + "stepText \"0\"", level);
-			Assert.Contains("CCSprite wall.png at (481,123)", level);     // cell (0,0)
-			Assert.Contains("CCSprite end_01.png at (655,123)", level);   // carrot (2,0)
-			Assert.Contains("BBFlashMovie ResFlashs/hero-swf/idle at (481,253)", level);   // hero (0,2)
+			Assert.Contains("CCSprite wall.png at (481,123)", level);     // cell (4,0)
+			Assert.Contains("CCSprite end_01.png at (655,123)", level);   // carrot (6,0)
+			Assert.Contains("BBFlashMovie ResFlashs/hero-swf/idle at (481,253)", level);   // hero (4,2)
 			Assert.Contains("node     PTTouchController", level);
 			Assert.DoesNotContain("gui AppDelegate/gui/Loading", level);
 			// restart with no energy left: the energy store opens, nothing more is spent.
@@ -233,23 +233,23 @@ namespace Tests
 			g = Grid.PixelsToGrid(Cell(3, 2) + new Vector2(59, -59));
 			Assert.Equal((2, 3), (g.row, g.col));
 
-			// Maps/2.txt: H.... / WW.W. / WWCW. (5x5)
+			// Maps/2.txt: ....H........ / ....WW.W..... / ....WWCW..... (13x5)
 			var map = Setup(1).map;
-			Assert.IsType<PTHero>(map.findTile(Cell(0, 2)));
-			Assert.IsType<PTEndPoint>(map.findTile(Cell(2, 0)));
-			Assert.IsType<PTGround>(map.findTile(Cell(2, -1)));
-			Assert.Null(map.findTile(Cell(2, 1)));      // empty cell
+			Assert.IsType<PTHero>(map.findTile(Cell(4, 2)));
+			Assert.IsType<PTEndPoint>(map.findTile(Cell(6, 0)));
+			Assert.IsType<PTGround>(map.findTile(Cell(6, -1)));
+			Assert.Null(map.findTile(Cell(6, 1)));      // empty cell
 			Assert.Null(map.findTile(Cell(-1, 0)));     // outside the map
-			Assert.Null(map.findTile(Cell(0, -2)));
-			Assert.Null(map.findTile(Cell(5, 0)));
-			Assert.Equal((0, 3, 1), (map.minCol, map.maxCol, map.perfectStep));
+			Assert.Null(map.findTile(Cell(4, -2)));
+			Assert.Null(map.findTile(Cell(13, 0)));
+			Assert.Equal((4, 7, 1), (map.minCol, map.maxCol, map.perfectStep));
 		}
 
 		[Fact]
 		public void HasActingTilesSkipsRemovedTilesAndSeesMovingOnes()
 		{
 			var map = Setup(1).map;
-			var hero = map.findTile(Cell(0, 2));
+			var hero = map.findTile(Cell(4, 2));
 			Assert.False(map.hasActingTiles());
 			hero.isActing = true;
 			Assert.True(map.hasActingTiles());
@@ -267,33 +267,33 @@ namespace Tests
 		{
 			// a box falls into the gap onto the carrot and lands on its cell.
 			var main = Setup(1);
-			var box = new PTBox(new Grid(4, 2));
+			var box = new PTBox(new Grid(4, 6));
 			main.map.addTile(box);
 			Run(2);
-			Assert.Equal((1, 2, 0f), (box.grid.row, box.grid.col, box.curSpeed));
+			Assert.Equal((1, 6, 0f), (box.grid.row, box.grid.col, box.curSpeed));
 			Assert.Equal(120f, box.view.positionY, 0.01f);
 			Assert.False(main.session.isGameFinished);
 
 			// with a shield the hero holds a falling box.
-			var hero = (PTHero)main.map.findTile(Cell(0, 2));
+			var hero = (PTHero)main.map.findTile(Cell(4, 2));
 			hero.addShield();
-			main.map.addTile(new PTBox(new Grid(4, 0)));
+			main.map.addTile(new PTBox(new Grid(4, 4)));
 			Run(2);
 			Assert.False(main.session.isGameFinished);
-			Assert.Contains(hero, main.map.tileCols[0]);
+			Assert.Contains(hero, main.map.tileCols[4]);
 
 			// without, it squashes the hero: game over.
 			main = Setup(1);
-			main.map.addTile(new PTBox(new Grid(4, 0)));
+			main.map.addTile(new PTBox(new Grid(4, 4)));
 			Run(2);
 			Assert.True(main.session.isGameFinished);
-			Assert.DoesNotContain(main.map.tileCols[0], t => t.type == PTile.kType.hero);
+			Assert.DoesNotContain(main.map.tileCols[4], t => t.type == PTile.kType.hero);
 			Assert.True(AppDelegate.appDelegate.gui.Playing.popGameover.gameObject.activeSelf);
 
 			// the hero standing on a cage ends the game; the popup opens when the cage has shaken.
 			main = Setup(1);
-			main.map.removeTile(main.map.findTile(Cell(0, 1)));
-			main.map.addTile(new PTCage(new Grid(1, 0)));
+			main.map.removeTile(main.map.findTile(Cell(4, 1)));
+			main.map.addTile(new PTCage(new Grid(1, 4)));
 			Run(0.1f);
 			Assert.True(main.session.isGameFinished);
 			Assert.False(AppDelegate.appDelegate.gui.Playing.popGameover.gameObject.activeSelf);

@@ -55,8 +55,8 @@ namespace Tests
 		[Fact]
 		public void BombAndFireballBreakTilesIronOnlyByFireballIceFirst()
 		{
-			// L16: wall (3,2) frosted; the bomb pushed onto the iron floor breaks (3,1), (3,2) loses its ice, iron stays;
-			// a fireball breaks the iron box (1,0).
+			// L16: wall (7,2) frosted; the bomb pushed onto the iron floor breaks (7,1), (7,2) loses its ice, iron stays;
+			// a fireball breaks the iron box (5,0).
 			var o = Play(16, Items(1, 0, 0, 1), "click " + Bar + "btn\nwait 0.5\nclick " + Bar + "contentV/itemFrost\ntouch 568 297\nwait 0.5\n" +
 				"touch 568 383\nwait 0.5\ntouch 481 383\nwait 3\nclick " + Bar + "contentV/itemFireball\ntouch 395 123\nwait 1.2\nshow\n", out var run);
 			Assert.Contains("bomb-rect.png at (481,210)", o);
@@ -81,11 +81,11 @@ namespace Tests
 		[Fact]
 		public void HeroThroughThePipesCarriesOnToTheCarrot()
 		{
-			// L9: the box under the hero pushed away: into the pipe (2,0), out under (5,4), onto the carrot.
+			// L9: the box under the hero pushed away: into the pipe (6,0), out under (9,4), onto the carrot.
 			var o = Play(9, "", "touch 308 210\nwait 0.5\ntouch 481 297\nwait 3\ntouch 481 210\nwait 0.5\ntouch 395 210\nwait 3\nshow\nwait 8\n", out _);
 			Assert.Contains("IdleView at (741,", After(o, "> show"));
 			Assert.Contains("GameWin level=8", o);
-			// L20: the bomb clears the way to the pipe (4,0) beside the gun; out under (6,5), onto the carrot.
+			// L20: the bomb clears the way to the pipe (8,0) beside the gun; out under (10,5), onto the carrot.
 			o = Play(20, "", "touch 382 191\nwait 0.5\ntouch 457 191\nwait 1\ntouch 531 340\nwait 0.5\ntouch 457 340\nwait 3\n" +
 				"touch 308 191\nwait 0.5\ntouch 605 191\nwait 12\n", out _);
 			Assert.Contains("GameWin level=19", o);
@@ -116,7 +116,7 @@ namespace Tests
 		[Fact]
 		public void GunsShootBombsButNotWhenFrozen()
 		{
-			// L13: the gun shoots the bomb under it: the walls go, the carrot drops to (5,1), the hero reaches it.
+			// L13: the gun shoots the bomb under it: the walls go, the carrot drops to (9,1), the hero reaches it.
 			var o = Play(13, "", "show\nwait 2\nshow\ntouch 308 191\nwait 0.5\ntouch 679 266\nwait 8\n", out _);
 			Assert.Contains("prefabs/BulletHit", Shows(o)[0]);
 			Assert.Contains("end_01.png at (679,191)", o);
@@ -206,11 +206,11 @@ namespace Tests
 		{
 			var map = Level(10);
 			PMain.Shared.session.isGameStart = false;   // the ticker stands: nothing falls
-			var bomb = (PTBomb)At(map, 2, 2);
-			var frozen = At(map, 3, 1);
+			var bomb = (PTBomb)At(map, 6, 2);
+			var frozen = At(map, 7, 1);
 			frozen.onFrozen();
-			PTile[] broken = { At(map, 2, 1), Add(new PTBox(G(1, 2))), Add(new PTCage(G(3, 2))), Add(new PTWood(G(1, 3))), Add(new PTIce(G(2, 3), false)) };
-			PTile[] kept = { At(map, 3, 0), Add(new PTIronBox(G(1, 1))), Add(new PTBox(G(4, 2))), At(map, 0, 0) };
+			PTile[] broken = { At(map, 6, 1), Add(new PTBox(G(5, 2))), Add(new PTCage(G(7, 2))), Add(new PTWood(G(5, 3))), Add(new PTIce(G(6, 3), false)) };
+			PTile[] kept = { At(map, 7, 0), Add(new PTIronBox(G(5, 1))), Add(new PTBox(G(8, 2))), At(map, 4, 0) };
 			bomb.onFireball();
 			Wait(0.8f);
 			Assert.False(broken[0].isToRemove);           // its range shows first
@@ -225,11 +225,11 @@ namespace Tests
 			// 5x5: two cells away in both directions, not three.
 			map = Level(11);
 			PMain.Shared.session.isGameStart = false;
-			var corner = Add(new PTBox(G(5, 4)));
-			var outside = Add(new PTBox(G(6, 2)));
-			At(map, 3, 2).onFireball();
+			var corner = Add(new PTBox(G(9, 4)));
+			var outside = Add(new PTBox(G(10, 2)));
+			At(map, 7, 2).onFireball();
 			Wait(1);
-			Assert.True(corner.isToRemove && At(map, 4, 0).isToRemove);
+			Assert.True(corner.isToRemove && At(map, 8, 0).isToRemove);
 			Assert.False(outside.isToRemove);
 		}
 
@@ -238,9 +238,9 @@ namespace Tests
 		{
 			var map = Level(10);
 			PMain.Shared.session.isGameStart = false;
-			var hero = (PTHero)At(map, 0, 0);
+			var hero = (PTHero)At(map, 4, 0);
 			hero.addShield();
-			Add(new PTBomb(G(1, 0), 1)).onFireball();
+			Add(new PTBomb(G(5, 0), 1)).onFireball();
 			var bullet = new PBullet(Vector2.right, 300);
 			bullet.view.position = hero.view.position + new Vector2(-300, 60);
 			map.bulletLayer.addChild(bullet.view);
@@ -250,7 +250,7 @@ namespace Tests
 			Assert.False(PMain.Shared.session.isGameFinished);
 			Wait(Config.ItemShieldPower);
 			Assert.False(hero.hasShield);
-			Add(new PTBomb(G(1, 1), 1)).onFireball();
+			Add(new PTBomb(G(5, 1), 1)).onFireball();
 			Wait(1);
 			Assert.True(hero.isBombed);
 			Assert.True(PMain.Shared.session.isGameFinished);
@@ -261,15 +261,15 @@ namespace Tests
 		{
 			var map = Level(12);
 			PMain.Shared.session.isGameStart = false;
-			var stone = Add(new PTIce(G(1, 3), false));
-			var box = At(map, 2, 1);
+			var stone = Add(new PTIce(G(5, 3), false));
+			var box = At(map, 6, 1);
 			stone.onTileCollided(box);
 			Assert.Equal("tile-ice-b.png", ((CCSprite)stone.view.children[0]).imageName);
 			Assert.False(stone.isToRemove);
 			stone.onTileCollided(box);
 			Assert.True(stone.isToRemove);
-			var glass = Add(new PTIce(G(1, 3), true));
-			var frozen = Add(new PTIce(G(2, 3), true));
+			var glass = Add(new PTIce(G(5, 3), true));
+			var frozen = Add(new PTIce(G(6, 3), true));
 			frozen.onFrozen();
 			glass.onTileCollided(box);
 			frozen.onTileCollided(box);
@@ -280,8 +280,8 @@ namespace Tests
 		[Fact]
 		public void GunFiresEveryNSecondsAtSpeedMOnlyWhilePlaying()
 		{
-			var map = Level(19);                           // zzD at (5,3): n=3, m=200
-			var gun = At(map, 5, 3);
+			var map = Level(19);                           // zzD at (9,3): n=3, m=200
+			var gun = At(map, 9, 3);
 			var seen = new List<CCNode>(map.bulletLayer.children);
 			var shots = new List<int>();
 			Func<int, int> fire = frames =>
@@ -319,7 +319,7 @@ namespace Tests
 
 			// a bullet hits a bomb under the gun: it goes off and breaks the gun.
 			PMain.Shared.session.isGameStart = true;
-			var bomb = Add(new PTBomb(G(5, 2), 1));
+			var bomb = Add(new PTBomb(G(9, 2), 1));
 			Wait(4);
 			Assert.True(bomb.isToRemove && gun.isToRemove);
 		}
@@ -330,30 +330,30 @@ namespace Tests
 			var map = Level(10, Items(1, 1, 0, 1));
 			var bar = AppDelegate.appDelegate.gui.Playing.itemBar.contentV;
 			bar.itemWooed.isOn = true;
-			Touch(3, 0);                                   // a wall
+			Touch(7, 0);                                   // a wall
 			Touch(new Vector2(50, 300));                   // outside the map window
 			Assert.Equal(1, Save.Instance.itemWoodNum);
 			Assert.True(bar.itemWooed.isOn);
-			Touch(1, 0);
-			Assert.IsType<PTWood>(At(map, 1, 0));
+			Touch(5, 0);
+			Assert.IsType<PTWood>(At(map, 5, 0));
 			Assert.Equal(0, Save.Instance.itemWoodNum);
 			Assert.False(bar.itemWooed.isOn);
 
 			bar.itemFrost.isOn = true;
-			Touch(1, 2);                                   // empty
+			Touch(5, 2);                                   // empty
 			Assert.Equal(1, Save.Instance.itemFrostNum);
-			Touch(3, 0);
-			Assert.True(At(map, 3, 0).isFrozen);
+			Touch(7, 0);
+			Assert.True(At(map, 7, 0).isFrozen);
 			Assert.Equal(0, Save.Instance.itemFrostNum);
 
 			bar.itemFireball.isOn = true;
-			Touch(5, 3);                                   // a fireball is spent on an empty cell too
+			Touch(9, 3);                                   // a fireball is spent on an empty cell too
 			Assert.Equal(0, Save.Instance.itemFireballNum);
 
 			// none left: the toggle goes off (and the power-ups store opens).
 			bar.itemShield.isOn = true;
 			Assert.False(bar.itemShield.isOn);
-			Assert.False(At(map, 0, 0) is PTHero h && h.hasShield);
+			Assert.False(At(map, 4, 0) is PTHero h && h.hasShield);
 		}
 	}
 }
