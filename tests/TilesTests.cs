@@ -156,6 +156,19 @@ namespace Tests
 			Assert.Contains(Items(0, 0, 0, 0).Substring(1), run.ReadData("save.json"));
 		}
 
+		[Fact]
+		public void WoodBesideTheTilesLandsOnTheGround()
+		{
+			// L10: left of the hero, right of the carrot, then from above: it falls onto the ground.
+			const string wood = "click " + Bar + "contentV/itemWooed\n";
+			var o = Play(10, Items(0, 3, 0, 0), "click " + Bar + "btn\nwait 0.5\n" + wood + "touch 200 123\nwait 1\n" +
+				wood + "touch 950 123\nwait 1\n" + wood + "touch 395 470\nwait 2\nshow\n", out var run);
+			Assert.Contains("wall-wood.png at (221,123)", o);
+			Assert.Contains("wall-wood.png at (915,123)", o);
+			Assert.Contains("wall-wood.png at (395,123)", o);
+			Assert.Contains(Items(0, 0, 0, 0).Substring(1), run.ReadData("save.json"));
+		}
+
 		// ---- rules, in-process: a shipped map played by frames ----
 
 		static void Wait(float seconds)
