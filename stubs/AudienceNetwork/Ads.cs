@@ -25,11 +25,11 @@ namespace AudienceNetwork
     public delegate void FBRewardedVideoAdBridgeCallback();
     public delegate void FBRewardedVideoAdBridgeErrorCallback(string error);
 
-    // What the three ad kinds share: the placement, the AdHandler of the registered GameObject (callbacks run there,
-    // so none arrive without Register or after the GameObject is destroyed) and Dispose (no callback after it).
+    // What the three ad kinds share: the placement, the registered GameObject (callbacks come on a later frame, and
+    // none without Register or after the GameObject is destroyed) and Dispose (no callback after it).
     public abstract class AdBase : IDisposable
     {
-        private AdHandler handler;
+        private GameObject registered;
         private bool disposed;
         internal bool loaded;
 
@@ -42,7 +42,7 @@ namespace AudienceNetwork
 
         public void Register(GameObject gameObject)
         {
-            handler = gameObject.AddComponent<AdHandler>();
+            registered = gameObject;
         }
 
         public void Dispose()
@@ -53,10 +53,10 @@ namespace AudienceNetwork
 
         internal void Post(Action action)
         {
-            if (disposed || handler == null) return;
-            handler.ExecuteOnMainThread(() =>
+            if (disposed || registered == null) return;
+            EventExecutor.ExecuteInUpdate(() =>
             {
-                if (!disposed) action();
+                if (!disposed && registered != null) action();
             });
         }
     }

@@ -1,6 +1,6 @@
 // Stand-in for the Google Mobile Ads Unity plugin (GoogleMobileAds.Api): every requested ad loads on the next frame; a shown ad opens, rewards 1 (rewarded ads), then closes.
 using System;
-using GoogleMobileAds.Common;
+using UnityEngine;
 
 namespace GoogleMobileAds.Api
 {
@@ -84,7 +84,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             int id = ++requests;
-            MobileAdsEventExecutor.ExecuteInUpdate(() =>
+            EventExecutor.ExecuteInUpdate(() =>
             {
                 if (id != requests) return;   // destroyed or replaced by a newer request
                 OnAdLoaded?.Invoke(this, EventArgs.Empty);
@@ -125,7 +125,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             int id = ++requests;
-            MobileAdsEventExecutor.ExecuteInUpdate(() =>
+            EventExecutor.ExecuteInUpdate(() =>
             {
                 if (id != requests) return;
                 loaded = true;
@@ -138,10 +138,10 @@ namespace GoogleMobileAds.Api
         {
             if (!loaded) return;
             loaded = false;
-            MobileAdsEventExecutor.ExecuteInUpdate(() =>
+            EventExecutor.ExecuteInUpdate(() =>
             {
                 OnAdOpening?.Invoke(this, EventArgs.Empty);
-                MobileAdsEventExecutor.ExecuteInUpdate(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
+                EventExecutor.ExecuteInUpdate(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
             });
         }
     }
@@ -170,7 +170,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             int id = ++requests;
-            MobileAdsEventExecutor.ExecuteInUpdate(() =>
+            EventExecutor.ExecuteInUpdate(() =>
             {
                 if (id != requests) return;
                 loaded = true;
@@ -189,15 +189,15 @@ namespace GoogleMobileAds.Api
         {
             if (!loaded)
             {
-                MobileAdsEventExecutor.ExecuteInUpdate(() =>
+                EventExecutor.ExecuteInUpdate(() =>
                     OnAdFailedToShow?.Invoke(this, new AdErrorEventArgs { Message = "The ad is not loaded." }));
                 return;
             }
             loaded = false;
-            MobileAdsEventExecutor.ExecuteInUpdate(() =>
+            EventExecutor.ExecuteInUpdate(() =>
             {
                 OnAdOpening?.Invoke(this, EventArgs.Empty);
-                MobileAdsEventExecutor.ExecuteInUpdate(() =>
+                EventExecutor.ExecuteInUpdate(() =>
                 {
                     OnUserEarnedReward?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
                     OnAdClosed?.Invoke(this, EventArgs.Empty);

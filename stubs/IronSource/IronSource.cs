@@ -1,5 +1,6 @@
 // Stand-in for the ironSource Unity plugin (IronSource.Agent and its types): ads load on the next frame; a shown ad opens, rewards 1 (rewarded video), then closes.
 using System;
+using UnityEngine;
 
 public class IronSource
 {
@@ -42,7 +43,7 @@ public class IronSource
     public void loadBanner(IronSourceBannerSize size, IronSourceBannerPosition position, string placementName)
     {
         int id = ++bannerRequests;
-        IronSourceEvents.Post(() =>
+        EventExecutor.ExecuteInUpdate(() =>
         {
             if (id == bannerRequests) IronSourceEvents.BannerAdLoaded();
         });
@@ -65,7 +66,7 @@ public class IronSource
     {
         if (interstitialLoading || interstitialReady) return;
         interstitialLoading = true;
-        IronSourceEvents.Post(() =>
+        EventExecutor.ExecuteInUpdate(() =>
         {
             interstitialLoading = false;
             interstitialReady = true;
@@ -83,14 +84,14 @@ public class IronSource
     {
         if (!interstitialReady)
         {
-            IronSourceEvents.Post(() => IronSourceEvents.InterstitialAdShowFailed(new IronSourceError(509, "Show Fail - No ads to show")));
+            EventExecutor.ExecuteInUpdate(() => IronSourceEvents.InterstitialAdShowFailed(new IronSourceError(509, "Show Fail - No ads to show")));
             return;
         }
         interstitialReady = false;
-        IronSourceEvents.Post(() =>
+        EventExecutor.ExecuteInUpdate(() =>
         {
             IronSourceEvents.InterstitialAdOpened();
-            IronSourceEvents.Post(IronSourceEvents.InterstitialAdClosed);
+            EventExecutor.ExecuteInUpdate(IronSourceEvents.InterstitialAdClosed);
         });
     }
 
@@ -105,15 +106,15 @@ public class IronSource
     {
         if (!rewardedVideoAvailable)
         {
-            IronSourceEvents.Post(() => IronSourceEvents.RewardedVideoAdShowFailed(new IronSourceError(509, "Show Fail - No ads to show")));
+            EventExecutor.ExecuteInUpdate(() => IronSourceEvents.RewardedVideoAdShowFailed(new IronSourceError(509, "Show Fail - No ads to show")));
             return;
         }
         rewardedVideoAvailable = false;
-        IronSourceEvents.Post(() =>
+        EventExecutor.ExecuteInUpdate(() =>
         {
             IronSourceEvents.RewardedVideoAvailabilityChanged(false);
             IronSourceEvents.RewardedVideoAdOpened();
-            IronSourceEvents.Post(() =>
+            EventExecutor.ExecuteInUpdate(() =>
             {
                 IronSourceEvents.RewardedVideoAdRewarded(new IronSourcePlacement(placementName, "reward", 1));
                 IronSourceEvents.RewardedVideoAdClosed();
@@ -124,7 +125,7 @@ public class IronSource
 
     private void LoadRewardedVideo()
     {
-        IronSourceEvents.Post(() =>
+        EventExecutor.ExecuteInUpdate(() =>
         {
             if (rewardedVideoAvailable) return;
             rewardedVideoAvailable = true;

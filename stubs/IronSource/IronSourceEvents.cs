@@ -1,9 +1,7 @@
-// Stand-in for the ironSource Unity plugin's IronSourceEvents (static SDK events, raised from a MonoBehaviour's Update on a later frame).
+// Stand-in for the ironSource Unity plugin's IronSourceEvents: the static SDK events, which the IronSource stand-in raises on a later frame.
 using System;
-using System.Collections.Generic;
-using UnityEngine;
 
-public class IronSourceEvents : MonoBehaviour
+public class IronSourceEvents
 {
     public static event Action onBannerAdLoadedEvent;
     public static event Action<IronSourceError> onBannerAdLoadFailedEvent;
@@ -19,31 +17,6 @@ public class IronSourceEvents : MonoBehaviour
     public static event Action onRewardedVideoAdClosedEvent;
     public static event Action<IronSourceError> onRewardedVideoAdShowFailedEvent;
     public static event Action<IronSourcePlacement> onRewardedVideoAdRewardedEvent;
-
-    private static IronSourceEvents instance;
-    private static readonly Queue<KeyValuePair<int, Action>> queue = new Queue<KeyValuePair<int, Action>>();
-
-    // Runs the action in the Update of a frame after the current one.
-    internal static void Post(Action action)
-    {
-        if (instance == null)
-        {
-            queue.Clear();
-            GameObject go = new GameObject("IronSourceEvents");
-            DontDestroyOnLoad(go);
-            instance = go.AddComponent<IronSourceEvents>();
-        }
-        queue.Enqueue(new KeyValuePair<int, Action>(Time.frameCount, action));
-    }
-
-    private void Update()
-    {
-        int frame = Time.frameCount;
-        while (queue.Count > 0 && queue.Peek().Key < frame)
-        {
-            queue.Dequeue().Value();
-        }
-    }
 
     internal static void BannerAdLoaded() { onBannerAdLoadedEvent?.Invoke(); }
     internal static void InterstitialAdReady() { onInterstitialAdReadyEvent?.Invoke(); }

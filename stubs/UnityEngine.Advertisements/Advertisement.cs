@@ -39,7 +39,7 @@ namespace UnityEngine.Advertisements
         {
             if (isInitialized || initializing) return;
             initializing = true;
-            AdvertisementCallbacks.Post(() =>
+            EventExecutor.ExecuteInUpdate(() =>
             {
                 initializing = false;
                 isInitialized = true;
@@ -57,17 +57,17 @@ namespace UnityEngine.Advertisements
         {
             if (!IsReady(placementId))
             {
-                AdvertisementCallbacks.Post(() => onFinish?.Invoke(ShowResult.Failed));
+                EventExecutor.ExecuteInUpdate(() => onFinish?.Invoke(ShowResult.Failed));
                 return;
             }
             showingPlacements.Add(placementId);
-            AdvertisementCallbacks.Post(() =>
+            EventExecutor.ExecuteInUpdate(() =>
             {
                 onStart?.Invoke();
-                AdvertisementCallbacks.Post(() =>
+                EventExecutor.ExecuteInUpdate(() =>
                 {
                     onFinish?.Invoke(ShowResult.Finished);
-                    AdvertisementCallbacks.Post(() => showingPlacements.Remove(placementId));
+                    EventExecutor.ExecuteInUpdate(() => showingPlacements.Remove(placementId));
                 });
             });
         }
@@ -85,34 +85,6 @@ namespace UnityEngine.Advertisements
 
             public static void SetPosition(BannerPosition position)
             {
-            }
-        }
-    }
-
-    // Runs the SDK's callbacks in the Update of a later frame.
-    internal sealed class AdvertisementCallbacks : MonoBehaviour
-    {
-        private static AdvertisementCallbacks instance;
-        private static readonly Queue<KeyValuePair<int, Action>> queue = new Queue<KeyValuePair<int, Action>>();
-
-        internal static void Post(Action action)
-        {
-            if (instance == null)
-            {
-                queue.Clear();
-                GameObject go = new GameObject("UnityAdsCallbacks");
-                DontDestroyOnLoad(go);
-                instance = go.AddComponent<AdvertisementCallbacks>();
-            }
-            queue.Enqueue(new KeyValuePair<int, Action>(Time.frameCount, action));
-        }
-
-        private void Update()
-        {
-            int frame = Time.frameCount;
-            while (queue.Count > 0 && queue.Peek().Key < frame)
-            {
-                queue.Dequeue().Value();
             }
         }
     }

@@ -184,7 +184,7 @@ namespace UnityEngine.Purchasing
                 products.Add(new Product(d, new ProductMetadata("N/A")));
             }
             StoreController c = new StoreController(listener, new ProductCollection(products.ToArray()));
-            PurchasingCallbacks.Post(() =>
+            EventExecutor.ExecuteInUpdate(() =>
             {
                 if (initFailure.HasValue)
                 {
@@ -233,7 +233,7 @@ namespace UnityEngine.Purchasing
             {
                 if (product == null) return;
                 pending.Add(product);
-                PurchasingCallbacks.Post(() =>
+                EventExecutor.ExecuteInUpdate(() =>
                 {
                     if (pending.Remove(product)) listener.OnPurchaseFailed(product, PurchaseFailureReason.UserCancelled);
                 });
@@ -246,34 +246,6 @@ namespace UnityEngine.Purchasing
                 pending.Remove(product);
                 listener.ProcessPurchase(new PurchaseEventArgs(product));
                 return true;
-            }
-        }
-    }
-
-    // Runs the store's callbacks in the Update of a later frame.
-    internal sealed class PurchasingCallbacks : MonoBehaviour
-    {
-        private static PurchasingCallbacks instance;
-        private static readonly Queue<KeyValuePair<int, Action>> queue = new Queue<KeyValuePair<int, Action>>();
-
-        internal static void Post(Action action)
-        {
-            if (instance == null)
-            {
-                queue.Clear();
-                GameObject go = new GameObject("UnityPurchasingCallbacks");
-                DontDestroyOnLoad(go);
-                instance = go.AddComponent<PurchasingCallbacks>();
-            }
-            queue.Enqueue(new KeyValuePair<int, Action>(Time.frameCount, action));
-        }
-
-        private void Update()
-        {
-            int frame = Time.frameCount;
-            while (queue.Count > 0 && queue.Peek().Key < frame)
-            {
-                queue.Dequeue().Value();
             }
         }
     }
