@@ -36,7 +36,7 @@ namespace UnityEngine
 			}
 			if (type == typeof(Texture2D) || type == typeof(Texture))
 			{
-				var file = findFile(path, new[] { ".png", ".jpg", ".jpeg" });
+				var file = findFile(path, new[] { ".png" });
 				if (file is null) return null;
 				var tex = new Texture2D(2, 2) { name = name };
 				return tex.LoadImage(File.ReadAllBytes(file)) ? tex : null;

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Texture, Texture2D, ImageConversion and Sprite (no engine here): images keep only their size, read from a PNG or JPEG header.
+// Stand-in for UnityEngine's Texture, Texture2D, ImageConversion and Sprite (no engine here): images keep only their size, read from a PNG header.
 namespace UnityEngine
 {
 	public class Texture : Object
@@ -19,12 +19,12 @@ namespace UnityEngine
 
 	public static class ImageConversion
 	{
-		// Takes the size of a PNG or JPEG; anything else leaves Unity's 8x8 "missing" image and gives false.
+		// Takes the size of a PNG; anything else leaves Unity's 8x8 "missing" image and gives false.
 		public static bool LoadImage(this Texture2D tex, byte[] data) { return LoadImage(tex, data, false); }
 
 		public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable)
 		{
-			if (pngSize(data, out int w, out int h) || jpegSize(data, out w, out h))
+			if (pngSize(data, out int w, out int h))
 			{
 				tex._width = w;
 				tex._height = h;
@@ -34,7 +34,6 @@ namespace UnityEngine
 			return false;
 		}
 
-		static int be16(byte[] d, int i) { return d[i] << 8 | d[i + 1]; }
 		static int be32(byte[] d, int i) { return d[i] << 24 | d[i + 1] << 16 | d[i + 2] << 8 | d[i + 3]; }
 
 		static bool pngSize(byte[] d, out int w, out int h)
@@ -47,28 +46,6 @@ namespace UnityEngine
 			w = be32(d, 16);
 			h = be32(d, 20);
 			return w > 0 && h > 0;
-		}
-
-		static bool jpegSize(byte[] d, out int w, out int h)
-		{
-			w = h = 0;
-			if (d is null || d.Length < 4 || d[0] != 0xFF || d[1] != 0xD8) return false;
-			int i = 2;
-			while (i + 9 < d.Length)
-			{
-				if (d[i] != 0xFF) return false;
-				int marker = d[i + 1];
-				if (marker == 0xFF) { i++; continue; }
-				int len = be16(d, i + 2);
-				if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-				{
-					h = be16(d, i + 5);
-					w = be16(d, i + 7);
-					return w > 0 && h > 0;
-				}
-				i += 2 + len;
-			}
-			return false;
 		}
 	}
 
