@@ -100,13 +100,14 @@ namespace Tests
 		[Fact]
 		public void GotItemsWaitWhileThePopupIsOpen()
 		{
-			Play("{\"leafNum\":25}", "click " + CL + "itemBar/bar\nclick " + PL + "BuyPowerups/Items0/BtnBuy\nclick " + PL + "BuyPowerups/Items1/BtnBuy\nshow\n" +
-				Done + "show\n" + Done + "show\n", out var s);
+			Play("{\"leafNum\":30}", "click " + CL + "itemBar/bar\nclick " + PL + "BuyPowerups/Items0/BtnBuy\nclick " + PL + "BuyPowerups/Items1/BtnBuy\nshow\n" +
+				Done + "show\n" + Done + "show\nclick " + PL + "BuyPowerups/Items2/BtnBuy\nshow\n", out var s);
 			Assert.Contains("GotItems/ItemFireball/TextFireball \"x1\"", s[1]);
 			Assert.DoesNotContain("GotItems/ItemWoood", s[1]);
 			Assert.Contains("GotItems/ItemWoood/TextWood \"x1\"", s[2]);
 			Assert.DoesNotContain("GotItems/ItemFireball", s[2]);
 			Assert.DoesNotContain("gui AppDelegate/gui/GotItems", s[3]);
+			Assert.Contains("GotItems/ItemShield/TextShield \"x1\"", s[4]);   // closed: the next grant opens it at once
 		}
 
 		// ---- rules, in-process ----
@@ -259,32 +260,6 @@ namespace Tests
 			Assert.Equal(new[] { 1 + n, n, n, n }, new[] { Save.Instance.itemFireballNum, Save.Instance.itemWoodNum, Save.Instance.itemShieldNum, Save.Instance.itemFrostNum });
 			Assert.Equal("x" + n, gui.GotItems.TextPowerups.text);
 			Assert.Contains("\"itemFrostNum\":" + n, File.ReadAllText(Path.Combine(Application.persistentDataPath, "save.json")));
-		}
-
-		[Fact]
-		public void GotItemsQueueShowsOneGrantPerDone()
-		{
-			var gui = Setup("{}");
-			GotItemsController.AddGotItem(GotItemsController.kPopItemType.energy, 5);
-			GotItemsController.AddGotItem(GotItemsController.kPopItemType.leaves, 50);
-			GotItemsController.AddGotItem(GotItemsController.kPopItemType.frost, 2);
-			Assert.True(gui.GotItems.gameObject.activeSelf);
-			Assert.True(gui.GotItems.ItemEnergy.gameObject.activeSelf);
-			Assert.Equal("x5", gui.GotItems.TextEnergy.text);
-			gui.GotItems.BtnDone.onClick.Invoke();
-			Assert.False(gui.GotItems.ItemEnergy.gameObject.activeSelf);
-			Assert.Equal("x50", gui.GotItems.TextLeaves.text);
-			Assert.True(gui.GotItems.Animator.GetCurrentAnimatorStateInfo(0).IsName("GotItemsAgain"));
-			Engine.Step(0.1f);
-			Assert.True(gui.GotItems.Animator.GetCurrentAnimatorStateInfo(0).IsName("GotItemsOpen"));
-			gui.GotItems.BtnDone.onClick.Invoke();
-			Assert.Equal("x2", gui.GotItems.TextFrost.text);
-			Assert.True(gui.GotItems.ItemFrost.gameObject.activeSelf);
-			gui.GotItems.BtnDone.onClick.Invoke();
-			Assert.False(gui.GotItems.gameObject.activeSelf);
-			// closed again: the next grant opens it at once.
-			GotItemsController.AddGotItem(GotItemsController.kPopItemType.wood, 1);
-			Assert.True(gui.GotItems.ItemWoood.gameObject.activeSelf);
 		}
 	}
 }

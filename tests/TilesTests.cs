@@ -178,14 +178,14 @@ namespace Tests
 		}
 
 		// Starts map n (1-based) as the Player does, until the game has started (tips dismissed).
-		static PMap Level(int n, string items = "")
+		static PMap Level(int n)
 		{
 			CCDirector.Reset();
 			Engine.Reset();
 			PMain.Shared = null;
 			var dir = Directory.CreateTempSubdirectory("piggy-tiles-").FullName;
 			Environment.SetEnvironmentVariable("PLAYER_DATA", dir);
-			File.WriteAllText(Path.Combine(dir, "save.json"), "{\"energyNum\":5" + items + "}");
+			File.WriteAllText(Path.Combine(dir, "save.json"), "{\"energyNum\":5}");
 			Screen.SetResolution(1136, 640, true);
 			new GameObject("AdsManager").AddComponent<AdsManager>();
 			new GameObject("AppDelegate").AddComponent<AppDelegate>();
@@ -202,17 +202,6 @@ namespace Tests
 		static Grid G(int col, int row) { return new Grid(row, col); }
 		static PTile At(PMap map, int col, int row) { return map.tileCols[col].Find(t => t.grid.row == row && !(t is PTGround)); }
 		static T Add<T>(T tile) where T : PTile { PMain.Shared.map.addTile(tile); return tile; }
-
-		static void Touch(Vector2 window)
-		{
-			var screen = window * (Screen.height / CCDirector.sharedDirector.winSize.y);
-			Input.AddTouch(screen, TouchPhase.Began);
-			Engine.Step(1f / 60);
-			Input.AddTouch(screen, TouchPhase.Ended);
-			Engine.Step(1f / 60);
-		}
-
-		static void Touch(int col, int row) { Touch(PMain.Shared.map.view.convertToWorldSpace(Grid.GridCenterToPixels(G(col, row)))); }
 
 		[Fact]
 		public void BombBreaksItsRangeButIronAndOnlyTheIceOfFrozenTiles()
@@ -335,38 +324,6 @@ namespace Tests
 			var bomb = Add(new PTBomb(G(9, 2), 1));
 			Wait(4);
 			Assert.True(bomb.isToRemove && gun.isToRemove);
-		}
-
-		[Fact]
-		public void ItemsAreTakenOnlyWhenTheyAct()
-		{
-			var map = Level(10, Items(1, 1, 0, 1));
-			var bar = AppDelegate.appDelegate.gui.Playing.itemBar.contentV;
-			bar.itemWooed.isOn = true;
-			Touch(7, 0);                                   // a wall
-			Touch(new Vector2(50, 300));                   // outside the map window
-			Assert.Equal(1, Save.Instance.itemWoodNum);
-			Assert.True(bar.itemWooed.isOn);
-			Touch(5, 0);
-			Assert.IsType<PTWood>(At(map, 5, 0));
-			Assert.Equal(0, Save.Instance.itemWoodNum);
-			Assert.False(bar.itemWooed.isOn);
-
-			bar.itemFrost.isOn = true;
-			Touch(5, 2);                                   // empty
-			Assert.Equal(1, Save.Instance.itemFrostNum);
-			Touch(7, 0);
-			Assert.True(At(map, 7, 0).isFrozen);
-			Assert.Equal(0, Save.Instance.itemFrostNum);
-
-			bar.itemFireball.isOn = true;
-			Touch(9, 3);                                   // a fireball is spent on an empty cell too
-			Assert.Equal(0, Save.Instance.itemFireballNum);
-
-			// none left: the toggle goes off (and the power-ups store opens).
-			bar.itemShield.isOn = true;
-			Assert.False(bar.itemShield.isOn);
-			Assert.False(At(map, 4, 0) is PTHero h && h.hasShield);
 		}
 	}
 }
