@@ -320,6 +320,42 @@ namespace Tests
 			Assert.False(am.showInterstitial("off"));
 		}
 
+		[Fact]
+		public void IronSrcReloadsAClosedInterstitialAndReplacesALoadedBanner()
+		{
+			var am = Cached(1, "platform,appId\nIronSrc,app\n", "id,platform,type,key\nint,IronSrc,Interstitial,ki\n");
+			Assert.True(am.loadFromCache());
+			am.loadPlacement("full");
+			Run(0.2f);
+			Assert.True(am.showInterstitial("full"));
+			Run(0.5f);
+			Assert.True(am.isPlacementReady("full"));       // asked for again once closed
+
+			var iron = AdPlatform.Platforms[kAdPlatform.IronSrc];
+			iron.loadAd("b1", kAdType.Banner);
+			Run(0.2f);
+			Assert.False(iron.showBanner("b2"));
+			Run(0.2f);
+			Assert.True(iron.isAdReady("b2", kAdType.Banner));
+		}
+
+		[Fact]
+		public void FacebookAdsLoadAgainAfterATimeout()
+		{
+			var am = Cached(1, "platform,appId\nFacebook,fb\n");
+			Assert.True(am.loadFromCache());
+			var fb = AdPlatform.Platforms[kAdPlatform.Facebook];
+			foreach (var type in new[] { kAdType.Banner, kAdType.Interstitial, kAdType.Video })
+			{
+				Assert.True(fb.loadAd("k" + type, type));
+				UnityEngine.Object.Destroy(GameObject.Find("AdsManager/k" + type));   // the SDK never answers
+				Run(31);
+				Assert.True(fb.loadAd("k" + type, type));
+				Run(0.2f);
+				Assert.True(fb.isAdReady("k" + type, type));
+			}
+		}
+
 		// The Player's scene up to Home.
 		static GUIMain HomeUp()
 		{

@@ -1,4 +1,4 @@
-// Stand-in for Facebook Audience Network's Unity SDK (AdView, InterstitialAd, RewardedVideoAd): ads load on the next frame; a shown ad logs its impression (the rewarded signal), then closes.
+// Stand-in for Facebook Audience Network's Unity SDK (AdView, InterstitialAd, RewardedVideoAd): ads load on the next frame; a shown ad plays to its end (a video reports it complete), then closes.
 using System;
 using UnityEngine;
 
@@ -130,7 +130,7 @@ namespace AudienceNetwork
 
         public FBRewardedVideoAdBridgeCallback RewardedVideoAdDidClose { get; set; }
 
-        public FBRewardedVideoAdBridgeCallback RewardedVideoAdWillLogImpression { get; set; }
+        public FBRewardedVideoAdBridgeCallback RewardedVideoAdComplete { get; set; }
 
         public void LoadAd()
         {
@@ -141,7 +141,7 @@ namespace AudienceNetwork
             });
         }
 
-        // A loaded ad shows once: the impression is logged on the next frame, the ad closes on the one after;
+        // A loaded ad shows once: it is watched to the end on the next frame, the ad closes on the one after;
         // false (nothing happens) when not loaded.
         public bool Show()
         {
@@ -149,7 +149,7 @@ namespace AudienceNetwork
             loaded = false;
             Post(() =>
             {
-                RewardedVideoAdWillLogImpression?.Invoke();
+                RewardedVideoAdComplete?.Invoke();
                 Post(() => RewardedVideoAdDidClose?.Invoke());
             });
             return true;

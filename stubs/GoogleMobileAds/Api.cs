@@ -144,6 +144,13 @@ namespace GoogleMobileAds.Api
                 EventExecutor.ExecuteInUpdate(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
             });
         }
+
+        // Releases the ad: a pending load answers no more, and it cannot be shown.
+        public void Destroy()
+        {
+            requests++;
+            loaded = false;
+        }
     }
 
     public class RewardedAd

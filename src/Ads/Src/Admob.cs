@@ -183,6 +183,9 @@ namespace VALVIDOR.Ads2 {
             foreach(AdmobBanner banner in _availableBanners.Values) {
                 banner.Hide();
             }
+            if (this._showingBanner != null) {
+                this._showingBanner.Hide();
+            }
             this._showingBanner = null;
         }
 
@@ -412,6 +415,7 @@ namespace VALVIDOR.Ads2 {
             AdDebug.Log ("[Admob onInterstitialClosed] '{0}'", key);
 
             handleInterstitialClosed(key);
+            interstitial.Destroy();
             loadInterstitial(key);
 		}
 

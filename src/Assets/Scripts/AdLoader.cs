@@ -62,15 +62,18 @@ namespace valvidor
 			yield return www.SendWebRequest();
 			if (www.isNetworkError || www.responseCode != 200){
 				Debug.LogFormat("Load Special Task Faile: {0}, response: {1}, url:{2}", www.error, www.responseCode, www.url);
+				www.Dispose();
 				www = UnityWebRequest.Get(HomeAdURL + TaskFile);
 				yield return www.SendWebRequest();
 				if (www.isNetworkError || www.responseCode != 200){
 					Debug.LogFormat("Load Task Faile: {0}, response: {1}, url:{2}", www.error, www.responseCode, www.url);
+					www.Dispose();
 					yield break;
 				}
 			}
 
 			var taskTxt = www.downloadHandler.text;
+			www.Dispose();
 			Debug.Log("Load Text:" + taskTxt);
 
 			_newTaskJson = JSON.Parse(taskTxt);
@@ -162,6 +165,7 @@ namespace valvidor
 				String writeImgFile = LocalTaskDirectory + System.IO.Path.GetFileName(_taskJson["img"].Value);
 				System.IO.File.WriteAllBytes(writeImgFile, writeData);
 			}
+			www.Dispose();
 		}
 	}
 }

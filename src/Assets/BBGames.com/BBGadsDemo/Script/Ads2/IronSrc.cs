@@ -150,7 +150,7 @@ namespace VALVIDOR.Ads2 {
 			if (_curBannerKey != key) {
 				AdDebug.Log("[IronSrc showBanner] '{0}' is to replace '{1}'.", key, _curBannerKey);
 				if (_bannerStatus == kBannerStatus.loaded) {
-					IronSource.Agent.displayBanner();
+					resetBannerRequest();
 				}
 				loadBanner(key);
 				return false;
@@ -336,8 +336,8 @@ namespace VALVIDOR.Ads2 {
 			if (_curBannerKey == null) { return; }
 
 			bool isNew = _bannerStatus != kBannerStatus.failed;
-			_bannerStatus = kBannerStatus.failed;
 			if (_bannerStatus == kBannerStatus.showing) { return; }
+			_bannerStatus = kBannerStatus.failed;
 
 			onAdLoadFailed(kAdType.Banner, _curBannerKey, args.ToString(), isNew);
 		}
@@ -370,8 +370,10 @@ namespace VALVIDOR.Ads2 {
 			if (_showingInterstitialKey == null) { return; }
 			string key = _showingInterstitialKey;
 			_showingInterstitialKey = null;
+			_interstitalStatus = kInterstitlalStatus.closed;
 			handleInterstitialClosed(key);
 			// Start reloading.
+			_trackingInterstitialKeys.DL_DELETE(key);
 			loadInterstitial(key);
 		}
 		private void onInterstitialOpenFailed(IronSourceError args) {

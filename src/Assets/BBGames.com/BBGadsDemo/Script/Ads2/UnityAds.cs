@@ -97,7 +97,7 @@ namespace VALVIDOR.Ads2 {
 			else {
 				ShowAdPlacementContent ad = Monetization.GetPlacementContent(key) as ShowAdPlacementContent;
 				if (ad == null) {
-					AdDebug.Log("[UnityAds showAd] '{0}' is not found on server.");
+					AdDebug.Log("[UnityAds showAd] '{0}' is not found on server.", key);
 					return false;
 				}
 				AdDebug.Log("[UnityAds showAd] '{0}'.", key);

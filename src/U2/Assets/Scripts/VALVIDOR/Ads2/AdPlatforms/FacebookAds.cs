@@ -223,7 +223,7 @@ namespace VALVIDOR.Ads2
                 _fbView.RewardedVideoAdDidLoad = onLoaded;
                 _fbView.RewardedVideoAdDidFailWithError = onLoadFailed;
                 _fbView.RewardedVideoAdDidClose = onClosed;
-                _fbView.RewardedVideoAdWillLogImpression = onRewarded;
+                _fbView.RewardedVideoAdComplete = onRewarded;
 
                 _gameObj = new GameObject(key);
                 _gameObj.transform.SetParent(AdsManager.Instance.gameObject.transform);
@@ -538,6 +538,9 @@ namespace VALVIDOR.Ads2
             string key = adView.key;
             AdDebug.Log("[FB onBannerTimeout] '{0}'", key);
 
+            _loadingBannerKeys.Remove(key);
+            adView.dispose();
+
             onAdLoadFailed(kAdType.Banner, key, "Time out", true);
         }
         #endregion
@@ -646,6 +649,9 @@ namespace VALVIDOR.Ads2
         {
             string key = adView.key;
             AdDebug.Log("[FB onInterstitialTimeout] '{0}'", key);
+
+            _loadingInterstitialKeys.Remove(key);
+            adView.dispose();
 
             onAdLoadFailed(kAdType.Interstitial, key, "Time out", true);
         }
@@ -775,6 +781,9 @@ namespace VALVIDOR.Ads2
         {
             string key = adView.key;
             AdDebug.Log("[FB onVideoTimeout] '{0}'", key);
+
+            _loadingVideoKeys.Remove(key);
+            adView.dispose();
 
             onAdLoadFailed(kAdType.Video, key, "Time out", true);
         }
