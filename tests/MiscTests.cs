@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -217,6 +218,60 @@ namespace Tests
 				Engine.Step(1f / 60);
 			}
 			Assert.Equal("shot bg bg ", log);
+
+			// a button hidden while held takes the next touch once shown again.
+			var held = BBUITouch.AddTouchEndToNode(button, () => log += "held ");
+			held.touchPriority = BBUITouchPriority.L2.TH_PRT_BTN;
+			log = "";
+			foreach (bool hide in new[] { true, false })
+			{
+				Input.AddTouch(new Vector2(568, 320), TouchPhase.Began);
+				Engine.Step(1f / 60);
+				held.visible = !hide;
+				Input.AddTouch(new Vector2(568, 320), TouchPhase.Ended);
+				Engine.Step(1f / 60);
+				held.visible = true;
+			}
+			Assert.Equal("held ", log);
+		}
+
+		[Fact]
+		public void TmpLabelUnderlayOffsetReadsBackInUiUnits()
+		{
+			Start();
+			var label = new TmpLabel("0", "ResGUI/TMProFonts/SAF SDF", 24);
+			label.underlayOffsetX = 2;
+			label.underlayOffsetY = -1.5f;
+			Assert.Equal(2f, label.underlayOffsetX, 4);
+			Assert.Equal(-1.5f, label.underlayOffsetY, 4);
+		}
+
+		[Fact]
+		public void SavedDatesAndVectorsReadBackUnderAnotherCulture()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			var data = Environment.GetEnvironmentVariable("PLAYER_DATA");
+			Environment.SetEnvironmentVariable("PLAYER_DATA", Directory.CreateTempSubdirectory("piggy-misc-").FullName);
+			var when = new DateTime(2026, 3, 25, 22, 0, 0);
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("en-US");
+				Setting.LastOpenAlertTime = when;
+				Setting.SaveSetting();
+				Save.Instance.energyTime = Save.Instance.lastLeafAdTime = Save.Instance.lastEnergyAdTime = when;
+				Save.Instance.writeSave();
+				CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+				Setting.LoadSetting();
+				Save.Instance.loadSave();
+				Assert.Equal(new[] { when, when, when, when },
+					new[] { Setting.LastOpenAlertTime, Save.Instance.energyTime, Save.Instance.lastLeafAdTime, Save.Instance.lastEnergyAdTime });
+				Assert.Equal(new Vector2(1.5f, -2.25f), PUtils.Vector2FromString("(1.5,-2.25)"));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+				Environment.SetEnvironmentVariable("PLAYER_DATA", data);
+			}
 		}
 
 		[Fact]

@@ -506,7 +506,7 @@ namespace VALVIDOR.Shared
 				return this._content.mesh.fontSharedMaterial.GetFloat(TMPro.ShaderUtilities.ID_UnderlayOffsetX) / kFontSizeToPixel;
             }
             set{
-                setMatProperty(TMPro.ShaderUtilities.ID_UnderlayOffsetX, value);
+                setMatProperty(TMPro.ShaderUtilities.ID_UnderlayOffsetX, value * kFontSizeToPixel);
             }
         }
 
@@ -516,7 +516,7 @@ namespace VALVIDOR.Shared
 				return this._content.mesh.fontSharedMaterial.GetFloat(TMPro.ShaderUtilities.ID_UnderlayOffsetY) / kFontSizeToPixel;
             }
             set{
-                setMatProperty(TMPro.ShaderUtilities.ID_UnderlayOffsetY, value);
+                setMatProperty(TMPro.ShaderUtilities.ID_UnderlayOffsetY, value * kFontSizeToPixel);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using SimpleJSON;
 using BBGamelib;
 
@@ -22,7 +23,7 @@ namespace valvidor.piggy.carrot.logic.data
 			JSONNode allData = new JSONClass ();
             allData["IsSoundOn"] = new JSONData(IsSoundOn);
             allData["AlreadyOpenAlert"] = new JSONData(AlreadyOpenAlert);
-            allData["LastOpenAlertTime"] = LastOpenAlertTime.ToString();
+            allData["LastOpenAlertTime"] = LastOpenAlertTime.ToString(CultureInfo.InvariantCulture);
             allData["IsAdsDebugMode"] = new JSONData(IsAdsDebugMode);
 			
 			FileUtils.WriteToFile (FilePath, allData.ToString ());
@@ -53,7 +54,7 @@ namespace valvidor.piggy.carrot.logic.data
                 {
                     if (!string.IsNullOrEmpty(lot.Value))
                     {
-                        LastOpenAlertTime = DateTime.Parse(lot.Value);
+                        LastOpenAlertTime = DateTime.Parse(lot.Value, CultureInfo.InvariantCulture);
                     }
                 }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using BBGamelib;
 using SimpleJSON;
 
@@ -83,7 +84,7 @@ namespace valvidor.piggy.carrot.logic.data
                 {
                     if (!string.IsNullOrEmpty(et.Value))
                     {
-                        energyTime = DateTime.Parse(et.Value);
+                        energyTime = DateTime.Parse(et.Value, CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -140,7 +141,7 @@ namespace valvidor.piggy.carrot.logic.data
                 {
                     if (!string.IsNullOrEmpty(llat.Value))
                     {
-                        lastLeafAdTime = DateTime.Parse(llat.Value);
+                        lastLeafAdTime = DateTime.Parse(llat.Value, CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -149,7 +150,7 @@ namespace valvidor.piggy.carrot.logic.data
                 {
                     if (!string.IsNullOrEmpty(leat.Value))
                     {
-                        lastEnergyAdTime = DateTime.Parse(leat.Value);
+                        lastEnergyAdTime = DateTime.Parse(leat.Value, CultureInfo.InvariantCulture);
                     }
                 }
 
@@ -202,7 +203,7 @@ namespace valvidor.piggy.carrot.logic.data
         {
             JSONNode allData = new JSONClass();
             allData["energyNum"] = new JSONData(energyNum);
-            allData["energyTime"] = energyTime.ToString();
+            allData["energyTime"] = energyTime.ToString(CultureInfo.InvariantCulture);
             allData["isUnlimitedEnergy"] = new JSONData(isUnlimitedEnergy);
             allData["isSuperiorBundleSold"] = new JSONData(isSuperiorBundleSold);
             allData["hasPaidAction"] = new JSONData(hasPaidAction);
@@ -211,8 +212,8 @@ namespace valvidor.piggy.carrot.logic.data
             allData["itemWoodNum"] = new JSONData(itemWoodNum);
             allData["itemShieldNum"] = new JSONData(itemShieldNum);
             allData["itemFrostNum"] = new JSONData(itemFrostNum);
-            allData["lastLeafAdTime"] = lastLeafAdTime.ToString();
-            allData["lastEnergyAdTime"] = lastEnergyAdTime.ToString();
+            allData["lastLeafAdTime"] = lastLeafAdTime.ToString(CultureInfo.InvariantCulture);
+            allData["lastEnergyAdTime"] = lastEnergyAdTime.ToString(CultureInfo.InvariantCulture);
             allData["lastPlayStage"] = new JSONData(lastPlayStage);
 
             JSONNode scoresData = new JSONClass();

@@ -1,6 +1,7 @@
 using BBGamelib;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace valvidor.piggy.carrot.logic.playing
@@ -26,8 +27,8 @@ namespace valvidor.piggy.carrot.logic.playing
         public static Vector2 Vector2FromString(string s)
         {
             string[] comByS = s.Substring(1, s.Length - 2).Split(new char[] { ',' });
-            float x = Convert.ToSingle(comByS[0]);
-            float y = Convert.ToSingle(comByS[1]);
+            float x = Convert.ToSingle(comByS[0], CultureInfo.InvariantCulture);
+            float y = Convert.ToSingle(comByS[1], CultureInfo.InvariantCulture);
             Vector2 poi = new Vector2(x, y);
             return poi;
         }

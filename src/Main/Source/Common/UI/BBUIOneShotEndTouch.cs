@@ -34,7 +34,7 @@ public class BBUIOneShotEndTouch : BBUITouch
         }
         BBUITouchEvent te = new BBUITouchEvent(pack);
         BBUITouch touch = AddTouchToNode(node);
-        touch.endTouch = te;
+        touch.beganTouch = te;
 
         return touch;
     }
@@ -42,7 +42,7 @@ public class BBUIOneShotEndTouch : BBUITouch
     public static new BBUITouch AddTouchBeganToNode<T>(CCNode node, BBUITouchEventWithParam<T>.Callback pack, T obj){
         BBUITouchEventWithParam<T> te = new BBUITouchEventWithParam<T>(pack, obj);
         BBUITouch touch = AddTouchToNode(node);
-        touch.endTouch = te;
+        touch.beganTouch = te;
         return touch;
     }
 

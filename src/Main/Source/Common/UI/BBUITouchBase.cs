@@ -150,7 +150,7 @@ public class BBUITouchBase : CCNodeRGBA, CCTouchOneByOneDelegate
 
     virtual protected void touchMoved(Vector2 local)
     {
-        if (containsTouchLocation(local)) {
+        if (containsTouchLocation(local) || state == kBBUITouchState.waiting) {
             return;
         }
 
@@ -163,6 +163,7 @@ public class BBUITouchBase : CCNodeRGBA, CCTouchOneByOneDelegate
     virtual protected void touchEnd(Vector2 local)
     {
 		if (!visible) {
+			state = kBBUITouchState.waiting;
 			return;
 		}
 
@@ -178,6 +179,7 @@ public class BBUITouchBase : CCNodeRGBA, CCTouchOneByOneDelegate
     virtual protected void touchCancel(Vector2 local)
     {
 		if (!visible) {
+			state = kBBUITouchState.waiting;
 			return;
 		}
 
@@ -328,7 +330,7 @@ public class BBUITouchBase : CCNodeRGBA, CCTouchOneByOneDelegate
         }
         BBUITouchEvent te = new BBUITouchEvent(pack);
         BBUITouch touch = AddTouchToNode(node);
-        touch.endTouch = te;
+        touch.beganTouch = te;
 
         return touch;
     }
@@ -336,7 +338,7 @@ public class BBUITouchBase : CCNodeRGBA, CCTouchOneByOneDelegate
     public static BBUITouch AddTouchBeganToNode<T>(CCNode node, BBUITouchEventWithParam<T>.Callback pack, T obj){
         BBUITouchEventWithParam<T> te = new BBUITouchEventWithParam<T>(pack, obj);
         BBUITouch touch = AddTouchToNode(node);
-        touch.endTouch = te;
+        touch.beganTouch = te;
         return touch;
     }
     
