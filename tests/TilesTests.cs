@@ -76,6 +76,12 @@ namespace Tests
 			o = Play(7, "", "touch 438 383\nwait 0.5\ntouch 611 383\nwait 3\ntouch 611 297\nwait 0.5\ntouch 698 297\nwait 0.8\nshow\n", out run);
 			Assert.Contains("CCSprite ice_", o);
 			Assert.DoesNotContain("tile-ice-b.png", o);
+
+			// L1: the hero lands on the frozen carrot (6,1) and does not eat it.
+			o = Play(1, Items(0, 0, 0, 1), string.Concat(Enumerable.Repeat("click AppDelegate/gui/Playing/tip/btn\n", 3)) + "click " + Bar +
+				"btn\nwait 0.5\nclick " + Bar + "contentV/itemFrost\ntouch 655 210\nwait 1\ntouch 481 210\nwait 0.5\ntouch 655 297\nwait 6\nshow\n", out run);
+			Assert.Contains("ice.png at (655,210)", o);
+			Assert.DoesNotContain("GameWin", o);
 		}
 
 		[Fact]
@@ -246,7 +252,11 @@ namespace Tests
 			var bullet = new PBullet(Vector2.right, 300);
 			bullet.view.position = hero.view.position + new Vector2(-300, 60);
 			map.bulletLayer.addChild(bullet.view);
+			var away = new PBullet(Vector2.up, 300);         // nothing above: it goes once out of the window
+			away.view.position = map.bulletLayer.convertToNodeSpace(new Vector2(100, 560));
+			map.bulletLayer.addChild(away.view);
 			Wait(1.5f);
+			Assert.Null(away.view.parent);
 			Assert.Null(bullet.view.parent);               // it hit the hero ...
 			Assert.False(hero.isBombed);                   // ... who lives on
 			Assert.False(PMain.Shared.session.isGameFinished);

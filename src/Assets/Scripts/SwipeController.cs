@@ -84,7 +84,7 @@ namespace VALVIDOR.Shared
 						Vector2 diff = pos - _trailPrePosition;
 						_trailPrePosition = pos;
 
-						_trail.transform.LookAt(diff, Vector3.right);
+						_trail.transform.LookAt(pos, Vector3.right);
 						_trail.transform.position = pos;
 					}
 				}
@@ -130,9 +130,9 @@ namespace VALVIDOR.Shared
 						{
 							node.obj(direction);
 						}
-
-						reset();
 					}
+
+					reset();
 				}
 				else
 				{

@@ -134,8 +134,8 @@ public class AppDelegate : CC3AppDelegate
                    gui.Alert.txtCn.gameObject.SetActive(false);
 
                }
+                Analytics.LogOnRateAlertOpen();
             }
-            Analytics.LogOnRateAlertOpen();
         }
     }
     void onRateAlertGo()

@@ -42,8 +42,8 @@ namespace valvidor.piggy.carrot.gui
 
 		void Update()
 		{
-			// the "again" bounce ends in the open state.
-			if (Animator.GetCurrentAnimatorStateInfo(0).IsName("GotItemsAgain"))
+			// the "again" bounce ends in the open state once its clip has played.
+			if (Animator.GetCurrentAnimatorStateInfo(0).IsName("GotItemsAgain") && Animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1)
 			{
 				Animator.Play("GotItemsOpen");
 			}

@@ -518,7 +518,7 @@ namespace valvidor.piggy.carrot.logic.playing
 				_grid = Grid.PixelsToGrid(_view.position + new Vector2(0, tHeight / 2));
 				
 				map.reAddTile(this);
-				if (toDownTile.type == kType.endPoint ||
+				if ((toDownTile.type == kType.endPoint && !toDownTile.isFrozen) ||
 				    (!toDownTile.isFrozen && toDownTile.type == kType.pipe)) {
 					onTileCollided(toDownTile);
 					toDownTile.onTileCollided(this);

@@ -30,7 +30,7 @@ namespace valvidor.piggy.carrot.logic.playing
             Vector2 windowSize = CCDirector.sharedDirector.winSize;
             Rect winRect = new Rect(Vector2.zero, windowSize);
             var pos = view.convertToWorldSpace(view.contentSize / 2);
-            var size = view.convertToWorldSpace(bulletSize);
+            var size = view.parent.convertToWorldSpace(bulletSize) - view.parent.convertToWorldSpace(Vector2.zero);
             Rect bulletRect = new Rect(pos - size / 2, size);
             if (!PUtils.RectIntersect(bulletRect, winRect))
             {
