@@ -21,8 +21,7 @@ namespace valvidor.piggy.carrot.logic.playing
 
         private void update(float dt)
         {
-            Vector2 delta = _direction*_speed*dt;
-            view.position += delta;
+            view.position += _direction*_speed*dt;
 
             Vector2 bulletSize = view.contentSize * view.scale - Vector2.one * 4;
 
@@ -74,7 +73,7 @@ namespace valvidor.piggy.carrot.logic.playing
 
         private void onCollide(PTile tile)
         {
-            tile.onButtleCollided(this);
+            tile.onBulletCollided(this);
 
             var pos = view.position;
             CC3Particle prefab = new CC3Particle("prefabs/BulletHit");

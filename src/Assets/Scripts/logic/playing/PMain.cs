@@ -161,9 +161,9 @@ namespace valvidor.piggy.carrot.logic.playing
             CCSprite bg = new CCSprite(string.Format("ResGUI/Textures/bg-{0:00}", stageId%12+1));
             bg.nameInHierarchy = "bg";
         
-            var aspect = winSize.x/winSize.y;
-            var aspect2 = bg.contentSize.x/bg.contentSize.y;
-            if (aspect > aspect2)
+            var winAspect = winSize.x/winSize.y;
+            var bgAspect = bg.contentSize.x/bg.contentSize.y;
+            if (winAspect > bgAspect)
             {
                 bg.scale = winSize.x/bg.contentSize.x;
             }
@@ -210,8 +210,7 @@ namespace valvidor.piggy.carrot.logic.playing
            
             addChild(new PTips());
         
-            int movesid = stageId%4 + 1;
-            Sounds.PlayBgmLoop(movesid);
+            Sounds.PlayBgmLoop(stageId%4 + 1);
         }
 
         public override void onExit()

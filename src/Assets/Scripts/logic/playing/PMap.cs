@@ -14,13 +14,13 @@ namespace valvidor.piggy.carrot.logic.playing
             normal,
         }
 
-        public static readonly int TH_PRIOTIY_GAME = 900;
-        public static readonly int TH_PRIOTIY_GAME_TOUCH = 800;
-        public static readonly int TH_PRIOTIY_GAME_TILE = 700;
-        public static readonly int TH_PRIOTIY_GAME_BTN = 600;
-        public static readonly int TH_PRIOTIY_HELP = 500;
-        public static readonly int TH_PRIOTIY_HELP_BTN = 400;
-        public static readonly int TH_PRIOTIY_HELP_BTN_2 = 390;
+        public static readonly int TH_PRIORITY_GAME = 900;
+        public static readonly int TH_PRIORITY_GAME_TOUCH = 800;
+        public static readonly int TH_PRIORITY_GAME_TILE = 700;
+        public static readonly int TH_PRIORITY_GAME_BTN = 600;
+        public static readonly int TH_PRIORITY_HELP = 500;
+        public static readonly int TH_PRIORITY_HELP_BTN = 400;
+        public static readonly int TH_PRIORITY_HELP_BTN_2 = 390;
 
 
 
@@ -59,9 +59,9 @@ namespace valvidor.piggy.carrot.logic.playing
             IsMapDirty = false;
             Vector2 winSize = CCDirector.sharedDirector.winSize;
             float aspect = winSize.x / winSize.y;
-            float aspect2 = 1.5f;
+            float maxPadAspect = 1.5f;
 
-            if (aspect < aspect2)
+            if (aspect < maxPadAspect)
             {
                 AspectType = kAspectType.pad; // ipad
             }
@@ -157,11 +157,11 @@ namespace valvidor.piggy.carrot.logic.playing
             int maxRow = 0;
             var map = this._map = CCTMXParser.Parse(string.Format("Maps/{0}.txt", level+1));
             var tiles = map.getObjectGroup("tupian");
-            foreach (var cnTMXTile in tiles.objects)
+            foreach (var tmxTile in tiles.objects)
             {
-                minCol = Mathf.Min(minCol, cnTMXTile.col);
-                maxCol = Mathf.Max(maxCol, cnTMXTile.col);
-                maxRow = Mathf.Max(maxRow, (map.rows - cnTMXTile.row - 1));
+                minCol = Mathf.Min(minCol, tmxTile.col);
+                maxCol = Mathf.Max(maxCol, tmxTile.col);
+                maxRow = Mathf.Max(maxRow, (map.rows - tmxTile.row - 1));
             }
 
             this._minCol = minCol;
@@ -175,7 +175,7 @@ namespace valvidor.piggy.carrot.logic.playing
             scale = Mathf.Min(1.5f, scale);
             this._view = new CCNode();
             this._view.nameInHierarchy = "map";
-            this._view.contentSize = new Vector2((float)map.cols, (float)map.rows)*TileWidth;
+            this._view.contentSize = new Vector2(map.cols, map.rows)*TileWidth;
             this._view.scale = scale;
 
 
@@ -219,9 +219,9 @@ namespace valvidor.piggy.carrot.logic.playing
                 PTile tile = new PTGround(new Grid(-1, i));
                 this.addTile(tile);
             }
-            foreach (var cnTMXTile in tiles.objects)
+            foreach (var tmxTile in tiles.objects)
             {
-                PTile tile = this.ctTile(cnTMXTile, map.rows);
+                PTile tile = this.ctTile(tmxTile, map.rows);
                 if (tile == null)
                     continue;
                 this.addTile(tile);
@@ -294,13 +294,12 @@ namespace valvidor.piggy.carrot.logic.playing
                 return null;
             }
 
-            var tile = this._tileCols[grid.col].Find(t =>
+            return this._tileCols[grid.col].Find(t =>
             {
                 Vector2 tSize = PMap.TileSize;
                 Vector2 tPosition = t.view.position;
                 return new Rect(tPosition - t.view.anchorPointInPixels, tSize).Contains(position);
             });
-            return tile;
         }
 
         public List<PTile> findTiles(Vector2 position)
@@ -311,13 +310,12 @@ namespace valvidor.piggy.carrot.logic.playing
                 return null;
             }
 
-            var tiles = this._tileCols[grid.col].FindAll(t =>
+            return this._tileCols[grid.col].FindAll(t =>
             {
                 Vector2 tSize = PMap.TileSize;
                 Vector2 tPosition = t.view.position;
                 return new Rect(tPosition - t.view.anchorPointInPixels, tSize).Contains(position);
             });
-            return tiles;
         }
         #endregion
 

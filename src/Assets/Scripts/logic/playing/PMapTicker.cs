@@ -7,7 +7,7 @@ using VALVIDOR.Shared;
 namespace valvidor.piggy.carrot.logic.playing
 {
     public class PMapTicker {
-        const float RoleDropAccelartion = 640f;
+        const float RoleDropAcceleration = 640f;
         const float Role_Touch_Distance = 90f;
 
         List<PTile[]> _collisions = new List<PTile[]>();
@@ -45,7 +45,7 @@ namespace valvidor.piggy.carrot.logic.playing
                         if (tile.type == PTile.kType.hero && colTile.type == PTile.kType.cage && !colTile.isFrozen) {
                             PMain.Shared.finishGame();
                             
-                            curSpeed += RoleDropAccelartion * dt;
+                            curSpeed += RoleDropAcceleration * dt;
                             delta = Mathf.Max(0, Mathf.Min(dy - 1, delta));
                             
                             
@@ -54,7 +54,7 @@ namespace valvidor.piggy.carrot.logic.playing
                                 onRoleEnterCage(tile, colTile);
                             }
                         } else if (colTile.type == PTile.kType.hero && !((PTHero)colTile).hasShield) {
-                            curSpeed += RoleDropAccelartion * dt; //加快下降速度
+                            curSpeed += RoleDropAcceleration * dt; //加快下降速度
 							if(!PMain.Shared.session.isGameFinished)
                             	PMain.Shared.finishGame(); //结束游戏
                             
@@ -73,22 +73,19 @@ namespace valvidor.piggy.carrot.logic.playing
                                 delta = 0;
                             curSpeed = 0;                            
 
-                            float speedValue = tile.curSpeed;	
-                            speedValue = Mathf.Round(speedValue * 1000) / 1000;
-                            tile.curSpeed = speedValue;
+                            tile.curSpeed = Mathf.Round(tile.curSpeed * 1000) / 1000;
                     
                             
                             if (tile.curSpeed > 0) {
                                 tile.grid = Grid.PixelsToGrid(tile.view.position + new Vector2(0, tileSize.y / 2));
-                                PTile[] collisions = new PTile[]{tile, colTile};
-                                _collisions.Add(collisions);
+                                _collisions.Add(new PTile[]{tile, colTile});
                                 hasCollision = true;
                             }
 
                         }
                     } else {
                         delta = Mathf.Min(tile.view.positionY, delta);
-                        curSpeed += RoleDropAccelartion * dt;
+                        curSpeed += RoleDropAcceleration * dt;
                         
                     }
                     tile.curSpeed = curSpeed;
@@ -139,21 +136,21 @@ namespace valvidor.piggy.carrot.logic.playing
             PMain.Shared.map.view.StopTimersForHierarchy();
         	
 			//恶搞动作
-            CCActionFiniteTime angleRoute0 = new CCRepeat(
+            CCActionFiniteTime roleShake = new CCRepeat(
                 CCSequence.Actions(new CCRotateBy(0.027f , 2.7f), new CCRotateBy(0.054f , -5.4f),  new CCRotateBy(0.027f , 2.7f)),6);
 
-            angleRoute0 = new CCRepeat( CCSequence.ActionWithOneTwo(angleRoute0, new CCDelayTime(0.3f)), 2);
+            roleShake = new CCRepeat( CCSequence.ActionWithOneTwo(roleShake, new CCDelayTime(0.3f)), 2);
   
-            role.view.runAction(angleRoute0); 
+            role.view.runAction(roleShake); 
 
 
-            CCActionFiniteTime angleRoute1 = new CCRepeat(
+            CCActionFiniteTime cageShake = new CCRepeat(
                 CCSequence.Actions(new CCRotateBy(0.027f , 2.7f), new CCRotateBy(0.054f , -5.4f), new CCRotateBy(0.027f , 2.7f)),6);
-            angleRoute1 = new CCRepeat(CCSequence.ActionWithOneTwo(angleRoute1, new CCDelayTime(0.3f)), 2);
+            cageShake = new CCRepeat(CCSequence.ActionWithOneTwo(cageShake, new CCDelayTime(0.3f)), 2);
 
 
             CCActionFiniteTime callback = new CCCallBlock(PMain.Shared.popGameover);
-            CCActionFiniteTime actions = CCSequence.Actions(angleRoute1,  callback);          
+            CCActionFiniteTime actions = CCSequence.Actions(cageShake,  callback);          
 
             cage.view.runAction(actions);          
         }

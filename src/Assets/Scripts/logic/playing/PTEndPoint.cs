@@ -35,7 +35,7 @@ namespace valvidor.piggy.carrot.logic.playing
             _cryView.positionY = view.contentSize.y / 2;
             view.addChild(_cryView);
 
-            _isEated = false;
+            _isEaten = false;
         }
 
         public static CCNode CtView(string endViewFile, int eyeIndex)
@@ -69,9 +69,9 @@ namespace valvidor.piggy.carrot.logic.playing
 
         public void showCry()
         {
-            if (!_isEated)
+            if (!_isEaten)
             {
-                _isEated = true;
+                _isEaten = true;
 
                 _idleView.visible = false;
                 _cryView.visible = true;
@@ -80,9 +80,9 @@ namespace valvidor.piggy.carrot.logic.playing
 
         protected override void onTileCollidedAfterBreakIce(PTile tile)
         {
-            if (tile.type == kType.hero && !_isEated)
+            if (tile.type == kType.hero && !_isEaten)
             {
-                _isEated = true;
+                _isEaten = true;
                 _idleView.visible = false;
                 _cryView.visible = true;
                 _cryView.play();
@@ -101,6 +101,6 @@ namespace valvidor.piggy.carrot.logic.playing
 
 		private BBFlashMovie _idleView;
 		private BBFlashMovie _cryView;
-		private bool _isEated;
+		private bool _isEaten;
 	}
 }

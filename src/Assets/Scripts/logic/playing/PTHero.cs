@@ -385,9 +385,9 @@ namespace valvidor.piggy.carrot.logic.playing
 														var endPos = tgtPos;
 														var temPos = Grid.GridCenterToPixels(grid) + new Vector2(tWidth, 0);
 														while (temPos.x < tgtPos.x) {
-															Vector2 temPos2 = temPos - new Vector2(0, tHeight);
-															PTile cTile = map.findTile(temPos2);
-															if (cTile.type == kType.cage && !cTile.isFrozen) {
+															Vector2 belowPos = temPos - new Vector2(0, tHeight);
+															PTile belowTile = map.findTile(belowPos);
+															if (belowTile.type == kType.cage && !belowTile.isFrozen) {
 																endPos = temPos;
 																break;
 															}
@@ -395,7 +395,7 @@ namespace valvidor.piggy.carrot.logic.playing
 														}
 													    move(endPos - new Vector2(0, tHeight / 2));
 													});
-				tpTo.touchPriority = PMap.TH_PRIOTIY_GAME_BTN;
+				tpTo.touchPriority = PMap.TH_PRIORITY_GAME_BTN;
 				sprArrow.position = tgtPos;
 				map.uiLayer.addChild(sprArrow);
 				
@@ -436,7 +436,7 @@ namespace valvidor.piggy.carrot.logic.playing
 			Vector2 toDownPos = to - new Vector2(0, tHeight/2);
 			PTile toDownTile = map.findTile(toDownPos);
 			var actList = new List<CCActionFiniteTime>();
-			if (FloatUtils.EQ((float)_view.positionY, (float)to.y)) {
+			if (FloatUtils.EQ(_view.positionY, to.y)) {
 				CCCallBlock actStartRun = new CCCallBlock(()=>{
 					switchView(_runView);
 				});
@@ -472,7 +472,6 @@ namespace valvidor.piggy.carrot.logic.playing
 				CCCallBlock actStartJump = new CCCallBlock(()=>{
 					switchView(_jumpStartView);
 				});
-				CCCallBlock actStepJump = actStartJump;
 				float vSpeed = 200;
 				float jumpDur = Mathf.Abs(to.y-_view.position.y) / vSpeed;
 				jumpDur = Mathf.Min(jumpDur, 0.9f);
@@ -605,13 +604,13 @@ namespace valvidor.piggy.carrot.logic.playing
                     SimpleAudioEngine.sharedEngine.playEffect(@"Sounds/se-role-close");
                 });
                 var actEatDelayJoinSound = new CCDelayTime(0.1f);
-                var actEatPlayMastecatingSound = new CCCallBlock(()=>
+                var actEatPlayMasticatingSound = new CCCallBlock(()=>
                 {
                     SimpleAudioEngine.sharedEngine.playEffect(@"Sounds/se-role-eat");
                 });
                 var actEatSound = CCSequence.Actions(actEatPlayCloseSound,
                     actEatDelayCloseSound, actEatPlayJoinSound,
-                    actEatDelayJoinSound, actEatPlayMastecatingSound);
+                    actEatDelayJoinSound, actEatPlayMasticatingSound);
                 _view.runAction(actEatSound);
             }
             else if (toView == _bombedView)
@@ -635,7 +634,7 @@ namespace valvidor.piggy.carrot.logic.playing
             get { return true; }
         }
         
-        protected override void onButtleCollidedAfterBreakIce(PBullet bullet)
+        protected override void onBulletCollidedAfterBreakIce(PBullet bullet)
         {
             if (_shieldPower > 0)
             {

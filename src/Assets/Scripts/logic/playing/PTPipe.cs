@@ -27,7 +27,7 @@ public class PTPipe : PTile
             isActing = true;
                 var hero = tile as PTHero;
                 var map = PMain.Shared.map;
-                var halfTileHeight = PMap.TileSize.y;
+                var tileHeight = PMap.TileSize.y;
                 //find pipeOut
 				PTPipe pipeOut = null;
 				for (int i = 0; i < map.tileCols.Length; i++)
@@ -72,7 +72,7 @@ public class PTPipe : PTile
 				});
                 a1 = CCSequence.Actions(a1, a3);
                 //hero move out pipeOut
-				CCActionFiniteTime a4 = new CCMoveTo(0.6f, pipeOut.view.position - new Vector2(0,halfTileHeight));
+				CCActionFiniteTime a4 = new CCMoveTo(0.6f, pipeOut.view.position - new Vector2(0,tileHeight));
 				CCActionFiniteTime a5 = new CCScaleTo(0.3f, 1f);
 				a4 = CCSpawn.Actions(a4, a5);
                 CCActionFiniteTime a6 = new CCCallBlock(() => {

@@ -18,8 +18,8 @@ namespace valvidor.piggy.carrot.logic.playing
             isTouchEnabled = true;
             isMouseEnabled = true;
             touchMode = kCCTouchesMode.kCCTouchesOneByOne;
-            touchPriority = PMap.TH_PRIOTIY_GAME;
-            mousePriority = PMap.TH_PRIOTIY_GAME;
+            touchPriority = PMap.TH_PRIORITY_GAME;
+            mousePriority = PMap.TH_PRIORITY_GAME;
         }
 
         public override bool ccTouchBegan(UITouch touch) {
@@ -37,8 +37,7 @@ namespace valvidor.piggy.carrot.logic.playing
                 return null;
 
             PTile tile = null;
-            bool hasActingTiles = PMain.Shared.map.hasActingTiles();
-            if (!hasActingTiles) {
+            if (!PMain.Shared.map.hasActingTiles()) {
                 tile = findTile(wPosition);
                 if (tile != null)
                     tile.onTouched();
@@ -49,8 +48,7 @@ namespace valvidor.piggy.carrot.logic.playing
         private PTile findTile(Vector2 wPosition) {
             Vector2 local = PMain.Shared.map.view.convertToNodeSpace(wPosition);
 
-            PTile tile = PMain.Shared.map.findTile(local);
-            return tile;
+            return PMain.Shared.map.findTile(local);
         }
     }
 }

@@ -99,7 +99,7 @@ public abstract class PTile
     public virtual bool isBulletCollidable{
         get { return false; }}
 
-    public virtual void onButtleCollided(PBullet bullet)
+    public virtual void onBulletCollided(PBullet bullet)
     {
         if (isToRemove) {
             return;
@@ -110,10 +110,10 @@ public abstract class PTile
             return;
         }
 
-        onButtleCollidedAfterBreakIce(bullet);
+        onBulletCollidedAfterBreakIce(bullet);
     }
 
-    virtual protected void onButtleCollidedAfterBreakIce(PBullet bullet)
+    virtual protected void onBulletCollidedAfterBreakIce(PBullet bullet)
     {}
 
     public virtual void onBombed(PTBomb bomb)

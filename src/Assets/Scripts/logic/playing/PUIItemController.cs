@@ -25,10 +25,7 @@ namespace valvidor.piggy.carrot.logic.playing
             GUIPlayingItemBar guiItem = AppDelegate.appDelegate.gui.Playing.itemBar;
             guiItem.animator.Play("ItemBarClose");
             guiItem.animator.SetBool("IsHorizontal",PMap.AspectType == PMap.kAspectType.pad);
-            {
-                UnityEvent e = guiItem.btn.onClick;
-                e.AddListener(onBtnClick);
-            }
+            guiItem.btn.onClick.AddListener(onBtnClick);
             if (PMap.AspectType == PMap.kAspectType.pad)
             {
                 _itembarContent = guiItem.contentH;
@@ -37,22 +34,10 @@ namespace valvidor.piggy.carrot.logic.playing
             {
                 _itembarContent = guiItem.contentV;
             }
-            {
-                UnityEvent<bool> e = _itembarContent.itemFireball.onValueChanged;
-                e.AddListener(onFireballToggle);
-            }
-            {
-                UnityEvent<bool> e = _itembarContent.itemWooed.onValueChanged;
-                e.AddListener(onWoodToggle);
-            }
-            {
-                UnityEvent<bool> e = _itembarContent.itemShield.onValueChanged;
-                e.AddListener(onShieldToggle);
-            }
-            {
-                UnityEvent<bool> e = _itembarContent.itemFrost.onValueChanged;
-                e.AddListener(onFrostToggle);
-            }
+            _itembarContent.itemFireball.onValueChanged.AddListener(onFireballToggle);
+            _itembarContent.itemWooed.onValueChanged.AddListener(onWoodToggle);
+            _itembarContent.itemShield.onValueChanged.AddListener(onShieldToggle);
+            _itembarContent.itemFrost.onValueChanged.AddListener(onFrostToggle);
             updateItemNums();
 
             //Listen powerup number change event.
@@ -73,8 +58,8 @@ namespace valvidor.piggy.carrot.logic.playing
             this.isTouchEnabled = true;
             this.isMouseEnabled = true;
             this.touchMode = kCCTouchesMode.kCCTouchesOneByOne;
-            this.touchPriority = PMap.TH_PRIOTIY_GAME - 1;
-            this.mousePriority = PMap.TH_PRIOTIY_GAME - 1;
+            this.touchPriority = PMap.TH_PRIORITY_GAME - 1;
+            this.mousePriority = PMap.TH_PRIORITY_GAME - 1;
         }
 
         public void updateItemNums()
@@ -95,26 +80,11 @@ namespace valvidor.piggy.carrot.logic.playing
             base.onExit();
             GUIPlaying guiPlaying = AppDelegate.appDelegate.gui.Playing;
             guiPlaying.itemBar.animator.Play("ItemBarClose");
-            {
-                UnityEvent e = guiPlaying.itemBar.btn.onClick;
-                e.RemoveListener(onBtnClick);
-            }
-            {
-                UnityEvent<bool> e = _itembarContent.itemFireball.onValueChanged;
-                e.RemoveListener(onFireballToggle);
-            }
-            {
-                UnityEvent<bool> e = _itembarContent.itemWooed.onValueChanged;
-                e.RemoveListener(onWoodToggle);
-            }
-            {
-                UnityEvent<bool> e = _itembarContent.itemShield.onValueChanged;
-                e.RemoveListener(onShieldToggle);
-            }
-            {
-                UnityEvent<bool> e = _itembarContent.itemFrost.onValueChanged;
-                e.RemoveListener(onFrostToggle);
-            }
+            guiPlaying.itemBar.btn.onClick.RemoveListener(onBtnClick);
+            _itembarContent.itemFireball.onValueChanged.RemoveListener(onFireballToggle);
+            _itembarContent.itemWooed.onValueChanged.RemoveListener(onWoodToggle);
+            _itembarContent.itemShield.onValueChanged.RemoveListener(onShieldToggle);
+            _itembarContent.itemFrost.onValueChanged.RemoveListener(onFrostToggle);
             _itembarContent.itemFireball.isOn = false;
             _itembarContent.itemWooed.isOn = false;
             _itembarContent.itemShield.isOn = false;
@@ -248,9 +218,9 @@ namespace valvidor.piggy.carrot.logic.playing
                 return;
             }
 
-            Vector2 windowPosition = PMain.Shared.map.view.convertToNodeSpace(sPosition);
+            Vector2 mapPosition = PMain.Shared.map.view.convertToNodeSpace(sPosition);
 
-            Grid grid = Grid.PixelsToGrid(windowPosition);
+            Grid grid = Grid.PixelsToGrid(mapPosition);
 
             bool isTouched = false;
             if (_itembarContent.itemFireball.isOn)
@@ -352,7 +322,7 @@ namespace valvidor.piggy.carrot.logic.playing
                 PTWood tile = new PTWood(grid);
                 PMain.Shared.map.addTile(tile,true);
                 tile.view.scale = 0.1f;
-                CCActionInterval scaleAction = new CCEaseElasticOut(new CCScaleTo(0.8f, 1)) as CCActionInterval;
+                CCActionInterval scaleAction = new CCEaseElasticOut(new CCScaleTo(0.8f, 1));
                 tile.view.runAction(CCSequence.Actions(new CCDelayTime(0.1f), scaleAction));
 
                 SimpleAudioEngine.sharedEngine.playEffect("Sounds/addwood");

@@ -10,12 +10,12 @@ namespace valvidor.piggy.carrot.logic.playing
     {
         public static Vector2 Rotate(Vector2 v, float degrees)
         {
-            float radians = Mathf.Sin(degrees * Mathf.Deg2Rad);
+            float sin = Mathf.Sin(degrees * Mathf.Deg2Rad);
             float cos = Mathf.Cos(degrees * Mathf.Deg2Rad);
             float tx = v.x;
             float ty = v.y;
-            v.x = (cos * tx) - (radians * ty);
-            v.y = (radians * tx) + (cos * ty);
+            v.x = (cos * tx) - (sin * ty);
+            v.y = (sin * tx) + (cos * ty);
             return v;
         }
 
@@ -26,11 +26,10 @@ namespace valvidor.piggy.carrot.logic.playing
 
         public static Vector2 Vector2FromString(string s)
         {
-            string[] comByS = s.Substring(1, s.Length - 2).Split(new char[] { ',' });
-            float x = Convert.ToSingle(comByS[0], CultureInfo.InvariantCulture);
-            float y = Convert.ToSingle(comByS[1], CultureInfo.InvariantCulture);
-            Vector2 poi = new Vector2(x, y);
-            return poi;
+            string[] parts = s.Substring(1, s.Length - 2).Split(new char[] { ',' });
+            float x = Convert.ToSingle(parts[0], CultureInfo.InvariantCulture);
+            float y = Convert.ToSingle(parts[1], CultureInfo.InvariantCulture);
+            return new Vector2(x, y);
         }
 
         /// <summary>
@@ -44,8 +43,7 @@ namespace valvidor.piggy.carrot.logic.playing
             {
                 score = 100;
             }
-            int s = Mathf.RoundToInt(score);
-            return s;
+            return Mathf.RoundToInt(score);
         }
 
         public static T Find<T>(this utList<T> list, Func<T, bool> func)

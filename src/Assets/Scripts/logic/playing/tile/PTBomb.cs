@@ -9,7 +9,7 @@ namespace valvidor.piggy.carrot.logic.playing
     /// </summary>
     public partial class PTBomb : PTDynamic
     {
-        int _rang;
+        int _range;
         bool _isToBomb;
         bool _isToBombAfterActing;
 
@@ -19,8 +19,8 @@ namespace valvidor.piggy.carrot.logic.playing
          */
         public PTBomb(Grid grid, int range) : base(grid, kType.bomb)
         {
-            _rang = range;
-            if (_rang == 1)
+            _range = range;
+            if (_range == 1)
             {
                 _view = PTUtils.CtImageView("bomb.png", grid);
             }
@@ -40,12 +40,12 @@ namespace valvidor.piggy.carrot.logic.playing
 
         protected override void onTileCollidedAfterBreakIce(PTile tile)
         {
-            showRectAndBoomb();
+            showRectAndBomb();
         }
 
         protected override void onFireballAfterBreakIce()
         {
-            showRectAndBoomb();
+            showRectAndBomb();
         }
 
         public override bool isBulletCollidable
@@ -56,7 +56,7 @@ namespace valvidor.piggy.carrot.logic.playing
             }
         }
 
-        protected override void onButtleCollidedAfterBreakIce(PBullet bullet)
+        protected override void onBulletCollidedAfterBreakIce(PBullet bullet)
         {
             if(isActing)
             {
@@ -65,7 +65,7 @@ namespace valvidor.piggy.carrot.logic.playing
             }
             else
             {
-                showRectAndBoomb();
+                showRectAndBomb();
             }
         }
 
@@ -73,7 +73,7 @@ namespace valvidor.piggy.carrot.logic.playing
         {
             if(!isActing && _isToBombAfterActing)
             {
-                showRectAndBoomb();
+                showRectAndBomb();
                 _view.unschedule(checkBombAfterActing);
             }
         }
@@ -89,11 +89,11 @@ namespace valvidor.piggy.carrot.logic.playing
             fxBombRect.opacityModifyRGB = false;
             fxBombRect.position = _view.position + new Vector2(0, tHeight / 2);
             map.uiLayer.addChild(fxBombRect);
-            if (_rang == 1)
+            if (_range == 1)
             {
                 fxBombRect.scale = tWidth * 3 / fxBombRect.contentSize.x;
             }
-            else if (_rang == 2)
+            else if (_range == 2)
             {
                 fxBombRect.scale = tWidth * 5 / fxBombRect.contentSize.x;
             }
@@ -111,11 +111,11 @@ namespace valvidor.piggy.carrot.logic.playing
             CCSprite fxBombRect = new CCSprite("bomb-rect.png");
             fxBombRect.position = _view.position + new Vector2(0, tHeight / 2);
             map.uiLayer.addChild(fxBombRect);
-            if (_rang == 1)
+            if (_range == 1)
             {
                 fxBombRect.scale = tWidth * 3 / fxBombRect.contentSize.x;
             }
-            else if (_rang == 2)
+            else if (_range == 2)
             {
                 fxBombRect.scale = tWidth * 5 / fxBombRect.contentSize.x;
             }
@@ -133,7 +133,7 @@ namespace valvidor.piggy.carrot.logic.playing
                 return;
             PMap map = PMain.Shared.map;
             CC3Particle fx = null;
-            if (_rang == 1)
+            if (_range == 1)
             {
                 fx = new CC3Particle("prefabs/BombHitSmall");
             }
@@ -148,15 +148,15 @@ namespace valvidor.piggy.carrot.logic.playing
             SimpleAudioEngine.sharedEngine.playEffect("Sounds/fireballHit");
             isToRemove = true;
             float tWidth = PMap.TileSize.x;
-            for (int i = 0; i <= _rang * 2 && _grid.col + i - _rang < map.tileCols.Length; i++)
+            for (int i = 0; i <= _range * 2 && _grid.col + i - _range < map.tileCols.Length; i++)
             {
-                if (_grid.col + i - _rang < 0)
+                if (_grid.col + i - _range < 0)
                     continue;
-                PTile[] tiles = map.tileCols[_grid.col + i - _rang].ToArray();
+                PTile[] tiles = map.tileCols[_grid.col + i - _range].ToArray();
                 foreach (PTile tile in tiles)
                 {
-                    float maxX = _rang * tWidth;
-                    float maxY = _rang * tWidth;
+                    float maxX = _range * tWidth;
+                    float maxY = _range * tWidth;
                     int x = Mathf.FloorToInt(Mathf.Abs(tile.view.position.x - _view.position.x));
                     int y = Mathf.FloorToInt(Mathf.Abs(tile.view.position.y - _view.position.y));
                     if (FloatUtils.ES(x, maxX) && FloatUtils.ES(y, maxY))

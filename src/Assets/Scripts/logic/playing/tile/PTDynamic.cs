@@ -54,7 +54,7 @@ namespace valvidor.piggy.carrot.logic.playing
                         map.uiLayer.removeAllChildrenAndCleanup(true);
                         move(-tWidth);
                     });
-                    touch.touchPriority = PMap.TH_PRIOTIY_GAME_BTN;
+                    touch.touchPriority = PMap.TH_PRIORITY_GAME_BTN;
                     arrow.position = vLeft;
                     map.uiLayer.addChild(arrow);
                 }
@@ -76,7 +76,7 @@ namespace valvidor.piggy.carrot.logic.playing
                         map.uiLayer.removeAllChildrenAndCleanup(true);
                         move(tWidth);
                     });
-                    touch.touchPriority = PMap.TH_PRIOTIY_GAME_BTN;
+                    touch.touchPriority = PMap.TH_PRIORITY_GAME_BTN;
                     arrow.position = vRight;
                     map.uiLayer.addChild(arrow);
                 }

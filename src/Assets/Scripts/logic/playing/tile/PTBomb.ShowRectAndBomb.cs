@@ -10,7 +10,7 @@ namespace valvidor.piggy.carrot.logic.playing
         /// <summary>
         /// Shows the bomb's range, then goes off once the range has faded in. Only once: showRect sets _isToBomb.
         /// </summary>
-        void showRectAndBoomb()
+        void showRectAndBomb()
         {
             if (_isToBomb)
                 return;
