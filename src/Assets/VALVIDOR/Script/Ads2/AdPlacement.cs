@@ -21,7 +21,7 @@ namespace VALVIDOR.Ads2
 
         AdPlacementSetting _setting;
         AdGroupLoader _gLoader;
-        bool _isActived = false;
+        bool _isActivated = false;
         bool _isShowBanner;
 
 
@@ -41,12 +41,12 @@ namespace VALVIDOR.Ads2
 
         public void activate() 
         {
-            AdDebug.Log("[AdPlacement activate] id '{0}', isActived '{1}'", _setting.id, _isActived);
-            if (!_isActived) {                
+            AdDebug.Log("[AdPlacement activate] id '{0}', isActived '{1}'", _setting.id, _isActivated);
+            if (!_isActivated) {                
                 if (_gLoader != null) {
                     _gLoader.reset();
                 }
-                _isActived = true;
+                _isActivated = true;
                 load();
             }
         }
@@ -93,7 +93,7 @@ namespace VALVIDOR.Ads2
         public void deactivate() 
         {
             AdDebug.Log("[AdPlacement deactivate] '{0}'", _setting.id);
-            _isActived = false;
+            _isActivated = false;
             if (_gLoader != null) {
                 _gLoader.onAdGroupChangedHandler -= onAdGroupAvailableChanged;                
                 if (_gLoader.setting.type == kAdType.Banner) {
@@ -175,7 +175,7 @@ namespace VALVIDOR.Ads2
             var adKey = _gLoader.getLoadedAd();
             if(adKey == null){
                 AdDebug.Log("[AdPlacement showInterstitial] '{0}' is not ready.", _setting.id);
-                if(!_isActived){
+                if(!_isActivated){
                     _gLoader.reset();
                     activate();
                 }
@@ -216,7 +216,7 @@ namespace VALVIDOR.Ads2
             var adKey = _gLoader.getLoadedAd();
             if(adKey == null){
                 AdDebug.Log("[AdPlacement showVideo] '{0}' is not ready.", _setting.id);
-                if(!_isActived){
+                if(!_isActivated){
                     _gLoader.reset();
                     activate();
                 }
@@ -253,7 +253,7 @@ namespace VALVIDOR.Ads2
             var gLoader = (AdGroupLoader)sender;
             AdDebug.Log("[AdPlacement onAdGroupAvailableChanged] placement '{0}', group '{1}', available '{2}'.",
                                 setting.id, gLoader.setting.id, e.available);
-            if (gLoader.setting.type == kAdType.Banner && _isActived && _isShowBanner) {
+            if (gLoader.setting.type == kAdType.Banner && _isActivated && _isShowBanner) {
                 if (e.available) {
                     showBanner();
                 }else if(_showingBannerAdId == e.adId){
@@ -276,7 +276,7 @@ namespace VALVIDOR.Ads2
         IEnumerator reloadAsyn()
         {
             yield return new WaitForSeconds(3f);
-            if (_isActived) {
+            if (_isActivated) {
                 AdDebug.Log("[AdPlacement reloadAsyn]");
                 load();
             }

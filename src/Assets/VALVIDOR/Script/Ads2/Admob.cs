@@ -295,7 +295,7 @@ namespace VALVIDOR.Ads2 {
                 video.OnAdOpening += onVideoOpen;
                 video.OnAdClosed += onVideoClosed;
                 video.OnUserEarnedReward += onVideoRewarded;
-                video.OnAdFailedToShow += onVideOpenFailed;
+                video.OnAdFailedToShow += onVideoOpenFailed;
             }
 
             video.LoadAd(new GoogleMobileAds.Api.AdRequest.Builder().Build());
@@ -342,14 +342,14 @@ namespace VALVIDOR.Ads2 {
 
             AdDebug.Log("[Admob onBannerLoaded] '{0}'", banner.key);
 			
-			bool isReload = !_availableBanners.ContainsKey(banner.key);
+			bool isNew = !_availableBanners.ContainsKey(banner.key);
 			
             _loadingBannerKeys.Remove(banner.key);
 
             _failedBanners.Remove(banner.key);
             _availableBanners[banner.key] = banner;
             
-            onAdLoaded(kAdType.Banner, banner.key, isReload);
+            onAdLoaded(kAdType.Banner, banner.key, isNew);
         }
 
         private void onBannerLoadFailed(object sender, GoogleMobileAds.Api.AdFailedToLoadEventArgs args) {
@@ -357,7 +357,7 @@ namespace VALVIDOR.Ads2 {
 
             AdDebug.Log ("[Admob onBannerLoadedFailed] key '{0}', curBanner '{1}', error '{2}'", banner.key, this._showingBanner == null ? null : this._showingBanner.key, args.Message);
 						
-			bool isReload = !_failedBanners.ContainsKey(banner.key);
+			bool isNew = !_failedBanners.ContainsKey(banner.key);
 			
             _loadingBannerKeys.Remove(banner.key);
 
@@ -368,7 +368,7 @@ namespace VALVIDOR.Ads2 {
 
             banner.Hide();
             
-            onAdLoadFailed(kAdType.Banner, banner.key, args.Message, isReload);
+            onAdLoadFailed(kAdType.Banner, banner.key, args.Message, isNew);
         }
 		
 		private void onInterstitialLoaded(object sender, EventArgs args) {
@@ -376,13 +376,13 @@ namespace VALVIDOR.Ads2 {
 
             AdDebug.Log("[Admob onInterstitialLoaded] '{0}'", interstitial.key);
 			
-			bool isReload = !_availableInterstitials.ContainsKey(interstitial.key);
+			bool isNew = !_availableInterstitials.ContainsKey(interstitial.key);
 			
             _loadingInterstitialKeys.Remove(interstitial.key);
 			_failedInterstitials.Remove(interstitial.key);
             _availableInterstitials[interstitial.key] = interstitial;
 			
-            onAdLoaded(kAdType.Interstitial, interstitial.key, isReload);
+            onAdLoaded(kAdType.Interstitial, interstitial.key, isNew);
 		}
 
 		private void onInterstitialLoadFailed(object sender, GoogleMobileAds.Api.AdFailedToLoadEventArgs args) {
@@ -390,13 +390,13 @@ namespace VALVIDOR.Ads2 {
 
             AdDebug.Log ("[Admob onInterstitialLoadFailed] '{0}', '{1}'", interstitial.key, args.Message);
 						
-			bool isReload = !_failedInterstitials.ContainsKey(interstitial.key);
+			bool isNew = !_failedInterstitials.ContainsKey(interstitial.key);
 			
             _loadingInterstitialKeys.Remove(interstitial.key);
 			_failedInterstitials.Add(interstitial.key, interstitial);
             _availableInterstitials.Remove(interstitial.key);
 			
-            onAdLoadFailed(kAdType.Interstitial, interstitial.key, args.Message, isReload);
+            onAdLoadFailed(kAdType.Interstitial, interstitial.key, args.Message, isNew);
 		}
 
 		private void onInterstitialOpen(object sender, EventArgs args) {
@@ -424,14 +424,14 @@ namespace VALVIDOR.Ads2 {
 
             AdDebug.Log ("[Admob onVideoLoaded] '{0}'", video.key);
             
-            bool isReload = !_availableVideos.ContainsKey(video.key);
+            bool isNew = !_availableVideos.ContainsKey(video.key);
 
             _loadingVideoKeys.Remove(video.key);
 
             _failedVideos.Remove(video.key);
             _availableVideos[video.key] = video;
 
-            onAdLoaded(kAdType.Video, video.key, isReload);
+            onAdLoaded(kAdType.Video, video.key, isNew);
         }
 
         private void onVideoLoadFailed(object sender, GoogleMobileAds.Api.AdErrorEventArgs args) {
@@ -439,14 +439,14 @@ namespace VALVIDOR.Ads2 {
 
             AdDebug.Log ("[Admob onVideoLoadFailed] '{0}', '{1}'", video.key, args.Message);
 
-            bool isReload = !_failedVideos.ContainsKey(video.key);
+            bool isNew = !_failedVideos.ContainsKey(video.key);
 
             _loadingVideoKeys.Remove(video.key);
 
             _failedVideos.Add(video.key, video);
             _availableVideos.Remove(video.key);
 
-            onAdLoadFailed(kAdType.Video, video.key, args.Message, isReload);
+            onAdLoadFailed(kAdType.Video, video.key, args.Message, isNew);
         }
 
         private void onVideoOpen(object sender, EventArgs args) {
@@ -476,7 +476,7 @@ namespace VALVIDOR.Ads2 {
             handleVideoRewarded(video.key, args.Type, args.Amount);
         }
 
-        private void onVideOpenFailed(object sender, GoogleMobileAds.Api.AdErrorEventArgs args) {
+        private void onVideoOpenFailed(object sender, GoogleMobileAds.Api.AdErrorEventArgs args) {
             AdmobVideo video = (AdmobVideo)sender;
 
             AdDebug.Log ("[Admob onVideOpenFailed] '{0}'", video.key);

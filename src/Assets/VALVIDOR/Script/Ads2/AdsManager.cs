@@ -50,8 +50,7 @@ namespace VALVIDOR.Ads2
                 
                 var cacheTime = DateTime.UtcNow - TimeSpan.FromDays(1);
                 DateTime.TryParse(json["cacheTime"], out cacheTime);
-                bool bCache = (DateTime.UtcNow - cacheTime).TotalMinutes < 30; //半个小时
-                if (bCache)
+                if ((DateTime.UtcNow - cacheTime).TotalMinutes < 30) //半个小时
                 {
                     //导出的广告配置信息
                     string adPlatformSettingTxt = FileUtils.ReadTextFileFromExternal(_savePath + ad_platform_setting_file);
@@ -91,8 +90,7 @@ namespace VALVIDOR.Ads2
         public void loadFromResources()
         {
             //导出的广告配置信息
-            string adPlatformSettingTxt = loadFromResources(ad_platform_setting_file);
-            _adPlatformSettingTxt = AdsUtils.DESDecrypt(adPlatformSettingTxt, AdEncryptKey);
+            _adPlatformSettingTxt = AdsUtils.DESDecrypt(loadFromResources(ad_platform_setting_file), AdEncryptKey);
             _adKeySettingTxt = loadFromResources(ad_key_setting_file);
             _adGroupSettingTxt = loadFromResources(ad_group_setting_file);
             _adPlacementSettingTxt = loadFromResources(ad_placement_setting_file);
@@ -110,9 +108,7 @@ namespace VALVIDOR.Ads2
             string path = "Ads/ios/";
             path = "Ads/android/";
 
-            var content = FileUtils.ReadTextFileFromResources(path + System.IO.Path.GetFileNameWithoutExtension(file));
-
-            return content;
+            return FileUtils.ReadTextFileFromResources(path + System.IO.Path.GetFileNameWithoutExtension(file));
         }
 
         public void loadFromServer(string serverUrl, UnityAction<int> onLoadedPercent, UnityAction<string> onError)

@@ -10,27 +10,27 @@ namespace VALVIDOR.Ads2 {
 		{
 		}
 		public static string DESEncrypt(string txt, string key){
-			byte[] keyBytes = ASCIIEncoding.UTF8.GetBytes(txt);
-			byte[] valueBytes = ASCIIEncoding.ASCII.GetBytes(key);
+			byte[] dataBytes = ASCIIEncoding.UTF8.GetBytes(txt);
+			byte[] keyBytes = ASCIIEncoding.ASCII.GetBytes(key);
 			
 			var des = new DESCryptoServiceProvider();
 			var stream = new MemoryStream();
-			var cryStream = new CryptoStream(stream, des.CreateEncryptor(valueBytes, valueBytes), CryptoStreamMode.Write);
-			cryStream.Write(keyBytes, 0, keyBytes.Length);
+			var cryStream = new CryptoStream(stream, des.CreateEncryptor(keyBytes, keyBytes), CryptoStreamMode.Write);
+			cryStream.Write(dataBytes, 0, dataBytes.Length);
 			cryStream.FlushFinalBlock();
 			cryStream.Close();
 			
-			keyBytes = stream.ToArray();
-			return Convert.ToBase64String(keyBytes);
+			dataBytes = stream.ToArray();
+			return Convert.ToBase64String(dataBytes);
 		}
 		
 		public static string DESDecrypt(string encryptString, string key){
-			byte[] bytes = ASCIIEncoding.ASCII.GetBytes(key);
-			byte[] keyBytes = Convert.FromBase64String(encryptString);
+			byte[] keyBytes = ASCIIEncoding.ASCII.GetBytes(key);
+			byte[] encryptedBytes = Convert.FromBase64String(encryptString);
 			var des = new DESCryptoServiceProvider();
 			var stream = new MemoryStream();
-			var cryStream = new CryptoStream(stream, des.CreateDecryptor(bytes, bytes), CryptoStreamMode.Write);
-			cryStream.Write(keyBytes, 0, keyBytes.Length);
+			var cryStream = new CryptoStream(stream, des.CreateDecryptor(keyBytes, keyBytes), CryptoStreamMode.Write);
+			cryStream.Write(encryptedBytes, 0, encryptedBytes.Length);
 			cryStream.FlushFinalBlock();
 			cryStream.Close();
 			return UTF8Encoding.UTF8.GetString(stream.ToArray());

@@ -12,7 +12,7 @@ namespace VALVIDOR.Ads2 {
 		private string _curBannerKey;
 		kBannerStatus _bannerStatus;
 		private string _showingInterstitialKey;
-		kInterstitlalStatus _interstitalStatus;
+		kInterstitialStatus _interstitialStatus;
 		private string _showingVideoKey;
 
 		private IronSourceBannerPosition _bannerPosition = IronSourceBannerPosition.TOP;
@@ -33,12 +33,12 @@ namespace VALVIDOR.Ads2 {
 			IronSourceEvents.onInterstitialAdReadyEvent += onInterstitialLoaded;
 			IronSourceEvents.onInterstitialAdLoadFailedEvent += onInterstitialLoadFailed;
 			IronSourceEvents.onInterstitialAdOpenedEvent += onInterstitialOpen;
-			IronSourceEvents.onInterstitialAdClosedEvent += onInterstitalClosed;
+			IronSourceEvents.onInterstitialAdClosedEvent += onInterstitialClosed;
 			IronSourceEvents.onInterstitialAdShowFailedEvent += onInterstitialOpenFailed;
 			IronSourceEvents.onRewardedVideoAvailabilityChangedEvent += onVideoAvailableChanged;
 			IronSourceEvents.onRewardedVideoAdOpenedEvent += onVideoOpen;
 			IronSourceEvents.onRewardedVideoAdClosedEvent += onVideoClosed;
-			IronSourceEvents.onRewardedVideoAdShowFailedEvent += onVideOpenFailed;
+			IronSourceEvents.onRewardedVideoAdShowFailedEvent += onVideoOpenFailed;
 			IronSourceEvents.onRewardedVideoAdRewardedEvent += onVideoRewarded;
 
 			IronSource.Agent.validateIntegration();
@@ -214,7 +214,7 @@ namespace VALVIDOR.Ads2 {
 				return false;
 			}
 			_trackingInterstitialKeys.DL_APPEND(key);
-			if (_interstitalStatus == kInterstitlalStatus.loading) {
+			if (_interstitialStatus == kInterstitialStatus.loading) {
 				AdDebug.Log("[IronSrc loadInterstitial] loading, add '{0}' to tracking list.", key);
 				return true;
 			}
@@ -222,13 +222,13 @@ namespace VALVIDOR.Ads2 {
 				AdDebug.Log("[IronSrc loadInterstitial] loaded, add '{0}' to tracking list.", key);
 				return true;
 			}
-			if (_interstitalStatus == kInterstitlalStatus.opening) {
+			if (_interstitialStatus == kInterstitialStatus.opening) {
 				AdDebug.Log("[IronSrc loadInterstitial] opening '{0}', add '{1}' to tracking list.", _showingInterstitialKey, key);
 				return true;
 			}
 
 			AdDebug.Log("[IronSrc loadInterstitial] load '{0}'.", key);
-			_interstitalStatus = kInterstitlalStatus.loading;
+			_interstitialStatus = kInterstitialStatus.loading;
 			IronSource.Agent.loadInterstitial();
 			return true;
 		}
@@ -239,7 +239,7 @@ namespace VALVIDOR.Ads2 {
 				return false;
 			}
 
-			if (_interstitalStatus == kInterstitlalStatus.loading) {
+			if (_interstitialStatus == kInterstitialStatus.loading) {
 				AdDebug.Log("[IronSrc showInterstitial] loading, '{0}' is ignored.", key);
 				return false;
 			}
@@ -248,7 +248,7 @@ namespace VALVIDOR.Ads2 {
 				loadInterstitial(key);
 				return false;
 			}
-			if (_interstitalStatus == kInterstitlalStatus.opening) {
+			if (_interstitialStatus == kInterstitialStatus.opening) {
 				AdDebug.Log("[IronSrc showInterstitial] opening '{0}', '{1}' is ignored.", _showingInterstitialKey, key);
 				return false;
 			}
@@ -256,7 +256,7 @@ namespace VALVIDOR.Ads2 {
 			if (!_trackingInterstitialKeys.DL_CONTAINS(key)) {
 				_trackingInterstitialKeys.DL_APPEND(key);
 			}
-			_interstitalStatus = kInterstitlalStatus.opening;
+			_interstitialStatus = kInterstitialStatus.opening;
 			_showingInterstitialKey = key;
 			IronSource.Agent.showInterstitial(key);
 
@@ -345,16 +345,16 @@ namespace VALVIDOR.Ads2 {
 		// Interstitial
 		private void onInterstitialLoaded() {
 			AdDebug.Log("[IronSrc onInterstitialLoaded] '{0}'", _trackingInterstitialKeys);
-			bool isNew = _interstitalStatus != kInterstitlalStatus.loaded;
-			_interstitalStatus = kInterstitlalStatus.loaded;
+			bool isNew = _interstitialStatus != kInterstitialStatus.loaded;
+			_interstitialStatus = kInterstitialStatus.loaded;
 			for (utNode<string> node = _trackingInterstitialKeys.head; node != null; node = node.next) {
 				onAdLoaded(kAdType.Interstitial, node.obj, isNew);
 			}
 		}
 		private void onInterstitialLoadFailed(IronSourceError args) {
 			AdDebug.Log("[IronSrc onInterstitialLoadFailed] '{0}', '{1}'", _trackingInterstitialKeys, args);
-			bool isNew = _interstitalStatus != kInterstitlalStatus.failed;
-			_interstitalStatus = kInterstitlalStatus.failed;
+			bool isNew = _interstitialStatus != kInterstitialStatus.failed;
+			_interstitialStatus = kInterstitialStatus.failed;
 			for (utNode<string> node = _trackingInterstitialKeys.head; node != null; node = node.next) {
 				onAdLoadFailed(kAdType.Interstitial, node.obj, args.ToString(), isNew);
 			}
@@ -365,12 +365,12 @@ namespace VALVIDOR.Ads2 {
 			if (_showingInterstitialKey == null) { return; }
 			handleInterstitialOpen(_showingInterstitialKey);
 		}
-		private void onInterstitalClosed() {
+		private void onInterstitialClosed() {
 			AdDebug.Log("[IronSrc onInterstitialClosed] '{0}'", _showingInterstitialKey);
 			if (_showingInterstitialKey == null) { return; }
 			string key = _showingInterstitialKey;
 			_showingInterstitialKey = null;
-			_interstitalStatus = kInterstitlalStatus.closed;
+			_interstitialStatus = kInterstitialStatus.closed;
 			handleInterstitialClosed(key);
 			// Start reloading.
 			_trackingInterstitialKeys.DL_DELETE(key);
@@ -378,7 +378,7 @@ namespace VALVIDOR.Ads2 {
 		}
 		private void onInterstitialOpenFailed(IronSourceError args) {
 			AdDebug.Log("[IronSrc onInterstitialOpenFailed] '{0}', '{1}'", _showingInterstitialKey, args);
-			_interstitalStatus = kInterstitlalStatus.failed;
+			_interstitialStatus = kInterstitialStatus.failed;
 			if (_showingInterstitialKey == null) { return; }
 			string key = _showingInterstitialKey;
 			_showingInterstitialKey = null;
@@ -417,7 +417,7 @@ namespace VALVIDOR.Ads2 {
 			if (_showingVideoKey == null) { return; }
 			handleVideoRewarded(_showingVideoKey, args.getRewardName(), args.getRewardAmount());
 		}
-		private void onVideOpenFailed(IronSourceError args) {
+		private void onVideoOpenFailed(IronSourceError args) {
 			AdDebug.Log("[IronSrc onVideOpenFailed] '{0}', '{1}'", _showingVideoKey, args.ToString());
 			if (_showingVideoKey == null) { return; }
 			string key = _showingVideoKey;
@@ -432,7 +432,7 @@ namespace VALVIDOR.Ads2 {
 			failed,
 			showing,
 		}
-		private enum kInterstitlalStatus {
+		private enum kInterstitialStatus {
 			idle,
 			loading,
 			loaded,

@@ -12,7 +12,7 @@ namespace VALVIDOR.Ads2 {
 	public class UnityAds : AdPlatform {
 		private string _appId;
 		private bool _isStarted;
-		private string _showingInterstititalKey;
+		private string _showingInterstitialKey;
 		private string _showingVideoKey;
 
 		private HashSet<string> _newBannerKeys = new HashSet<string>();
@@ -105,7 +105,7 @@ namespace VALVIDOR.Ads2 {
 					if (!_trackingInterstitialKeys.DL_CONTAINS(key)) {
 						_trackingInterstitialKeys.DL_APPEND(key);
 					}
-					_showingInterstititalKey = key;
+					_showingInterstitialKey = key;
 					ShowAdCallbacks cb = new ShowAdCallbacks();
 					cb.startCallback = onInterstitialOpen;
 					cb.finishCallback = onInterstitialFinished;
@@ -254,9 +254,9 @@ namespace VALVIDOR.Ads2 {
 		// Callbacks
 		//
 		private void onInterstitialOpen() {
-			AdDebug.Log("[UnityAds onInterstitialOpen] '{0}'", _showingInterstititalKey);
-			if (_showingInterstititalKey == null) { return; }
-			handleInterstitialOpen(_showingInterstititalKey);
+			AdDebug.Log("[UnityAds onInterstitialOpen] '{0}'", _showingInterstitialKey);
+			if (_showingInterstitialKey == null) { return; }
+			handleInterstitialOpen(_showingInterstitialKey);
 		}
 		private void onInterstitialFinished(ShowResult finishState) {
 			switch (finishState) {
@@ -272,16 +272,16 @@ namespace VALVIDOR.Ads2 {
 			}
 		}
 		private void onInterstitialOpenFailed() {
-			AdDebug.Log("[UnityAds onInterstitialOpenFailed] '{0}'", _showingInterstititalKey);
-			if (_showingInterstititalKey == null) { return; }
-			handleInterstitialOpenFailed(_showingInterstititalKey, string.Empty);
-			_showingInterstititalKey = null;
+			AdDebug.Log("[UnityAds onInterstitialOpenFailed] '{0}'", _showingInterstitialKey);
+			if (_showingInterstitialKey == null) { return; }
+			handleInterstitialOpenFailed(_showingInterstitialKey, string.Empty);
+			_showingInterstitialKey = null;
 		}
 		private void onInterstitialClosed() {
-			AdDebug.Log("[UnityAds onInterstitialClosed] '{0}'", _showingInterstititalKey);
-			if (_showingInterstititalKey == null) { return; }
-			handleInterstitialClosed(_showingInterstititalKey);
-			_showingInterstititalKey = null;
+			AdDebug.Log("[UnityAds onInterstitialClosed] '{0}'", _showingInterstitialKey);
+			if (_showingInterstitialKey == null) { return; }
+			handleInterstitialClosed(_showingInterstitialKey);
+			_showingInterstitialKey = null;
 		}
 
 		private void onVideoOpen() {
@@ -292,7 +292,7 @@ namespace VALVIDOR.Ads2 {
 		private void onVideoFinished(ShowResult result) {
 			switch (result) {
 				case ShowResult.Failed:
-					onVideOpenFailed();
+					onVideoOpenFailed();
 					break;
 				case ShowResult.Finished:
 					onVideoRewarded();
@@ -314,7 +314,7 @@ namespace VALVIDOR.Ads2 {
 			if (_showingVideoKey == null) { return; }
 			handleVideoRewarded(_showingVideoKey, string.Empty, 1);
 		}
-		private void onVideOpenFailed() {
+		private void onVideoOpenFailed() {
 			AdDebug.Log("[UnityAds onVideOpenFailed] '{0}'", _showingVideoKey);
 			if (_showingVideoKey == null) { return; }
 			handleVideoOpenFailed(_showingVideoKey, string.Empty);
