@@ -27,14 +27,14 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
         public ChooseLevel ()
 		{
             var gui = AppDelegate.appDelegate.gui;
-			var GUIChooseLevel = gui.ChooseLevel;
-			GUIChooseLevel.gameObject.SetActive (true);
-			GUIChooseLevel.closeLevelsDialog ();
-			GUIChooseLevel.btnBack.onClick.AddListener (goHome);
+			var view = gui.ChooseLevel;
+			view.gameObject.SetActive (true);
+			view.closeLevelsDialog ();
+			view.btnBack.onClick.AddListener (goHome);
 
-			GUIChooseLevel.animator.ResetTrigger ("HideUI");
-			GUIChooseLevel.animator.ResetTrigger ("ShowUI");
-			GUIChooseLevel.animator.Play ("ChooseLevelDefault");
+			view.animator.ResetTrigger ("HideUI");
+			view.animator.ResetTrigger ("ShowUI");
+			view.animator.Play ("ChooseLevelDefault");
 
 			_stagesPane = new StagesPane ();
 			_infoBar = new InfoBar ();
@@ -92,21 +92,21 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
          void updateLeafAdButton()
         {
             var gui = AppDelegate.appDelegate.gui;
-            var GUIChooseLevel = gui.ChooseLevel;
-            GUIChooseLevel.btnAd.onClick.RemoveListener(onLeafAdBtn);
+            var view = gui.ChooseLevel;
+            view.btnAd.onClick.RemoveListener(onLeafAdBtn);
             if (GameConst.HasIap)
             {
-                GUIChooseLevel.btnAd.gameObject.SetActive(true);
-                GUIChooseLevel.btnAd.interactable = UtilsGame.HasVideoAds("video_levels");
-                GUIChooseLevel.btnAd.onClick.RemoveListener(onLeafAdBtn);
-                GUIChooseLevel.btnAd.onClick.AddListener(onLeafAdBtn);
-                GUIChooseLevel.btnAdAnimator.SetBool("Shaking", GUIChooseLevel.btnAd.interactable); 
+                view.btnAd.gameObject.SetActive(true);
+                view.btnAd.interactable = UtilsGame.HasVideoAds("video_levels");
+                view.btnAd.onClick.RemoveListener(onLeafAdBtn);
+                view.btnAd.onClick.AddListener(onLeafAdBtn);
+                view.btnAdAnimator.SetBool("Shaking", view.btnAd.interactable); 
             } else
             {
-                GUIChooseLevel.btnAd.gameObject.SetActive(false);
+                view.btnAd.gameObject.SetActive(false);
             }
 
-            if (!GUIChooseLevel.btnAd.interactable && isRunning && !_isCheckingAd)
+            if (!view.btnAd.interactable && isRunning && !_isCheckingAd)
             {
                 _isCheckingAd = true;
                 UtilsAsyn.ExecuteAfterSeconds(1f, () => {
@@ -124,10 +124,10 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
             AdsManager.Instance.subscribePlacementVideoRewardedEvent("video_levels", onVideoReward);
             AdsManager.Instance.subscribePlacementVideoClosedEvent("video_levels", onVideoClosed);
             UtilsGame.ShowVideo("video_levels");
-            var GUIMain = AppDelegate.appDelegate.gui;
-            GUIMain.ChooseLevel.btnBack.interactable = false;
-            GUIMain.ChooseLevel.infoBar.barLeafButton.interactable = false;
-            GUIMain.ChooseLevel.infoBar.barEnergyButton.interactable = false;
+            var gui = AppDelegate.appDelegate.gui;
+            gui.ChooseLevel.btnBack.interactable = false;
+            gui.ChooseLevel.infoBar.barLeafButton.interactable = false;
+            gui.ChooseLevel.infoBar.barEnergyButton.interactable = false;
         }
 
         void onVideoReward(AdPlacementRewardedEventArgs args)
@@ -153,10 +153,10 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
         IEnumerator onVideoClosedAsyn()
         {
             yield return 1;
-            var GUIMain = AppDelegate.appDelegate.gui;
-            GUIMain.ChooseLevel.btnBack.interactable = true;
-            GUIMain.ChooseLevel.infoBar.barLeafButton.interactable = true;
-            GUIMain.ChooseLevel.infoBar.barEnergyButton.interactable = true;
+            var gui = AppDelegate.appDelegate.gui;
+            gui.ChooseLevel.btnBack.interactable = true;
+            gui.ChooseLevel.infoBar.barLeafButton.interactable = true;
+            gui.ChooseLevel.infoBar.barEnergyButton.interactable = true;
         }
     }
 }

@@ -18,27 +18,25 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
 		public InfoBar ()
 		{
             var gui = AppDelegate.appDelegate.gui;
-            var GUIChooseLevel = gui.ChooseLevel;
+            var view = gui.ChooseLevel;
 
-            var hasIap = GameConst.HasIap;
-            if (hasIap)
+            if (GameConst.HasIap)
             {
-                GUIChooseLevel.infoBar.barLeafText.text = Save.Instance.leafNum.ToString();
+                view.infoBar.barLeafText.text = Save.Instance.leafNum.ToString();
                 updateEnergy();
-                _updateEnergyLoop = GUIChooseLevel.StartCoroutine(updateEnergyLoop());
-                GUIChooseLevel.infoBar.barLeafButton.onClick.AddListener(onLeafClick);
-                GUIChooseLevel.infoBar.barEnergyButton.onClick.AddListener(onEnergyClick);
+                _updateEnergyLoop = view.StartCoroutine(updateEnergyLoop());
+                view.infoBar.barLeafButton.onClick.AddListener(onLeafClick);
+                view.infoBar.barEnergyButton.onClick.AddListener(onEnergyClick);
                 NSNotificationCenter.defaultCenter.addObserver(this, onLeavesChanged, "LeavesChanged");
             }
             else
             {
-                var star = 0;
-                foreach (var kv in Save.Instance.scores.Values)
+                var starNum = 0;
+                foreach (var score in Save.Instance.scores.Values)
                 {
-                    var leafNum = UtilsGame.CountStarNum(kv);
-                    star += leafNum;
+                    starNum += UtilsGame.CountStarNum(score);
                 }
-                GUIChooseLevel.infoBar.barStarText.text = star.ToString();
+                view.infoBar.barStarText.text = starNum.ToString();
             }
         }
 		
@@ -57,17 +55,17 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
         void updateEnergy()
         {
             var gui = AppDelegate.appDelegate.gui;
-            var GUIChooseLevel = gui.ChooseLevel;
+            var view = gui.ChooseLevel;
             //Energy
             if (Save.Instance.isUnlimitedEnergy)
             {
-                GUIChooseLevel.infoBar.barEnergyText.text = "MAX";
+                view.infoBar.barEnergyText.text = "MAX";
                 if (_updateEnergyLoop != null)
                 {
                     gui.ChooseLevel.StopCoroutine(_updateEnergyLoop);
                     _updateEnergyLoop = null;
                 }
-                GUIChooseLevel.infoBar.barEnergyTime.gameObject.SetActive(false);
+                view.infoBar.barEnergyTime.gameObject.SetActive(false);
             }else if (Save.Instance.energyNum < Config.EnergyMaxNum)
             {
                 var energyNum = Save.Instance.energyNum;
@@ -79,18 +77,18 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
                     cd -= Config.EnergyCd;
                 }
                 Save.Instance.energyNum = Math.Min(Config.EnergyMaxNum, energyNum);
-                GUIChooseLevel.infoBar.barEnergyText.text = Math.Max(Save.Instance.energyNum, 0).ToString();
+                view.infoBar.barEnergyText.text = Math.Max(Save.Instance.energyNum, 0).ToString();
                 var showCd = Math.Ceiling(Config.EnergyCd - cd);
                 TimeSpan t = TimeSpan.FromSeconds(showCd);
-                GUIChooseLevel.infoBar.barEnergyTimeText.text = string.Format("{0:D2}:{1:D2}", t.Minutes, t.Seconds);
-                GUIChooseLevel.infoBar.barEnergyTime.gameObject.SetActive(true);
+                view.infoBar.barEnergyTimeText.text = string.Format("{0:D2}:{1:D2}", t.Minutes, t.Seconds);
+                view.infoBar.barEnergyTime.gameObject.SetActive(true);
                 Save.Instance.energyTime = nowTime - TimeSpan.FromSeconds(cd);
             }
             else
             {
-                GUIChooseLevel.infoBar.barEnergyText.text = Save.Instance.energyNum.ToString();
+                view.infoBar.barEnergyText.text = Save.Instance.energyNum.ToString();
                 Save.Instance.energyTime = DateTime.UtcNow;
-                GUIChooseLevel.infoBar.barEnergyTime.gameObject.SetActive(false);
+                view.infoBar.barEnergyTime.gameObject.SetActive(false);
             }
         }
 		
@@ -106,16 +104,16 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
 		private void onLeafClick ()
 		{
             var gui = AppDelegate.appDelegate.gui;
-            var GUIChooseLevel = gui.ChooseLevel;
-            GUIChooseLevel.hideUI();
+            var view = gui.ChooseLevel;
+            view.hideUI();
 
             store.Store.ui.storeUIPowerupsAndLeaves.startWithLeaves();
 		}
         void onLeavesChanged(NSNotification no)
         {
             var gui = AppDelegate.appDelegate.gui;
-            var GUIChooseLevel = gui.ChooseLevel;
-            GUIChooseLevel.infoBar.barLeafText.text = Save.Instance.leafNum.ToString();
+            var view = gui.ChooseLevel;
+            view.infoBar.barLeafText.text = Save.Instance.leafNum.ToString();
         }
 
         void onEnergyClick()
@@ -123,9 +121,9 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
             if (!Save.Instance.isUnlimitedEnergy)
             {
                 var gui = AppDelegate.appDelegate.gui;
-                var GUIChooseLevel = gui.ChooseLevel;
+                var view = gui.ChooseLevel;
 
-                GUIChooseLevel.hideUI();
+                view.hideUI();
                 store.Store.ui.storeUIEnergys.start();
             }
 		}

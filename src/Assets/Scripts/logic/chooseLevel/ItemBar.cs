@@ -14,13 +14,13 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
 		public ItemBar ()
 	    {
             var gui = AppDelegate.appDelegate.gui;
-            var ChooseLevel = gui.ChooseLevel;
+            var view = gui.ChooseLevel;
             
             updateItemNums();
 
             if (GameConst.HasIap)
             {
-                ChooseLevel.itemBar.bar.onClick.AddListener(onInfoBarClick);
+                view.itemBar.bar.onClick.AddListener(onItemBarClick);
             }
             NSNotificationCenter.defaultCenter.addObserver(this, onPowerupsChanged, "PowerupChanged");
 		}
@@ -30,38 +30,38 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
             if (GameConst.HasIap)
             {
                 var gui = AppDelegate.appDelegate.gui;
-                var ChooseLevel = gui.ChooseLevel;
-                ChooseLevel.itemBar.bar.onClick.RemoveListener(onInfoBarClick);
+                var view = gui.ChooseLevel;
+                view.itemBar.bar.onClick.RemoveListener(onItemBarClick);
             }
             NSNotificationCenter.defaultCenter.removeObserver(this);
 		}
         void updateItemNums()
 		{
             var gui = AppDelegate.appDelegate.gui;
-            var ChooseLevel = gui.ChooseLevel;
+            var view = gui.ChooseLevel;
             
-            ChooseLevel.itemBar.itemFireballText.text = Save.Instance.itemFireballNum.ToString();
-            ChooseLevel.itemBar.itemWoodText.text = Save.Instance.itemWoodNum.ToString();
-            ChooseLevel.itemBar.itemShieldText.text = Save.Instance.itemShieldNum.ToString();
-            ChooseLevel.itemBar.itemFrostText.text = Save.Instance.itemFrostNum.ToString();
+            view.itemBar.itemFireballText.text = Save.Instance.itemFireballNum.ToString();
+            view.itemBar.itemWoodText.text = Save.Instance.itemWoodNum.ToString();
+            view.itemBar.itemShieldText.text = Save.Instance.itemShieldNum.ToString();
+            view.itemBar.itemFrostText.text = Save.Instance.itemFrostNum.ToString();
 
-            ChooseLevel.itemBar.itemFireballText.gameObject.SetActive(Save.Instance.itemFireballNum != 0);
-            ChooseLevel.itemBar.itemWoodText.gameObject.SetActive(Save.Instance.itemWoodNum != 0);
-            ChooseLevel.itemBar.itemShieldText.gameObject.SetActive(Save.Instance.itemShieldNum != 0);
-            ChooseLevel.itemBar.itemFrostText.gameObject.SetActive(Save.Instance.itemFrostNum != 0);
+            view.itemBar.itemFireballText.gameObject.SetActive(Save.Instance.itemFireballNum != 0);
+            view.itemBar.itemWoodText.gameObject.SetActive(Save.Instance.itemWoodNum != 0);
+            view.itemBar.itemShieldText.gameObject.SetActive(Save.Instance.itemShieldNum != 0);
+            view.itemBar.itemFrostText.gameObject.SetActive(Save.Instance.itemFrostNum != 0);
 
 
-            ChooseLevel.itemBar.itemFireballCanvasGroup.alpha = Save.Instance.itemFireballNum != 0 ? 1 : 0.5f;
-            ChooseLevel.itemBar.itemWoodCanvasGroup.alpha = Save.Instance.itemWoodNum != 0 ? 1 : 0.5f;
-            ChooseLevel.itemBar.itemShieldCanvasGroup.alpha = Save.Instance.itemShieldNum != 0 ? 1 : 0.5f;
-            ChooseLevel.itemBar.itemFrostCanvasGroup.alpha = Save.Instance.itemFrostNum != 0 ? 1 : 0.5f;
+            view.itemBar.itemFireballCanvasGroup.alpha = Save.Instance.itemFireballNum != 0 ? 1 : 0.5f;
+            view.itemBar.itemWoodCanvasGroup.alpha = Save.Instance.itemWoodNum != 0 ? 1 : 0.5f;
+            view.itemBar.itemShieldCanvasGroup.alpha = Save.Instance.itemShieldNum != 0 ? 1 : 0.5f;
+            view.itemBar.itemFrostCanvasGroup.alpha = Save.Instance.itemFrostNum != 0 ? 1 : 0.5f;
         }
 		
-		private void onInfoBarClick()
+		private void onItemBarClick()
 		{
             var gui = AppDelegate.appDelegate.gui;
-            var ChooseLevel = gui.ChooseLevel;
-			ChooseLevel.hideUI ();
+            var view = gui.ChooseLevel;
+			view.hideUI ();
             store.Store.ui.storeUIPowerupsAndLeaves.startWithPowerups();
 		}
 

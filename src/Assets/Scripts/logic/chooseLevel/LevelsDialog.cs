@@ -139,8 +139,7 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
 
             GUILevelsDialog dialog = AppDelegate.appDelegate.gui.ChooseLevel.levelsDialog;
 
-            bool hasIap = GameConst.HasIap;
-            if (hasIap)
+            if (GameConst.HasIap)
             {
                 dialog.bonus1.itemType = (GUILevelsBonus.kItemType)System.Enum.Parse(typeof(GUILevelsBonus.kItemType), Config.StageBonusesHasIap[_stageId][0]);
                 dialog.bonus2.itemType = (GUILevelsBonus.kItemType)System.Enum.Parse(typeof(GUILevelsBonus.kItemType), Config.StageBonusesHasIap[_stageId][1]);

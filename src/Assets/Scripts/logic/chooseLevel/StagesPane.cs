@@ -47,11 +47,10 @@ namespace valvidor.piggy.carrot.logic.chooseLevel
             GUIStageSlot[] slots = view.stagesScroller.stageSlots;
             for (int i = 0; i < slots.Length; i++)
             {
-                int tmpi = i;
                 slots[i].btnScript.intParameter = i;
                 slots[i].lockBtnScript.intParameter = i;
-                bool playedStage = Save.Instance.unlockStages.Contains(tmpi);
-                if (playedStage || i == 0 || GameConst.EnableAllLevels)
+                bool isUnlockedStage = Save.Instance.unlockStages.Contains(i);
+                if (isUnlockedStage || i == 0 || GameConst.EnableAllLevels)
                 {
                     slots[i].status = GUIStageSlot.Status.opened;
                     slots[i].btnScript.onClickCall = onStageSlotClicked;

@@ -111,11 +111,11 @@ namespace valvidor.piggy.carrot.logic.data
 
             // store - leaves
             JSONNode storeLeaves = config["StoreLeaves"];
-            StoreLeaves10 = ParseShopLeave(storeLeaves, "carrots10");
-            StoreLeaves50 = ParseShopLeave(storeLeaves, "carrots50");
-            StoreLeaves100 = ParseShopLeave(storeLeaves, "carrots100");
-            StoreLeaves200 = ParseShopLeave(storeLeaves, "carrots200");
-            StoreLeaves250 = ParseShopLeave(storeLeaves, "carrots250");
+            StoreLeaves10 = ParseShopLeaf(storeLeaves, "carrots10");
+            StoreLeaves50 = ParseShopLeaf(storeLeaves, "carrots50");
+            StoreLeaves100 = ParseShopLeaf(storeLeaves, "carrots100");
+            StoreLeaves200 = ParseShopLeaf(storeLeaves, "carrots200");
+            StoreLeaves250 = ParseShopLeaf(storeLeaves, "carrots250");
 
             // store - energys
             JSONNode storeEnergys = config["StoreEnergys"];
@@ -135,13 +135,13 @@ namespace valvidor.piggy.carrot.logic.data
             tips = new utHash<int, int[]>();
             while (it.MoveNext())
             {
-                string stageStr = it.Current;
-                int stageInt = int.Parse(stageStr);
-                JSONNode tipsOfLevel = Tips[stageStr];
-                tips[stageInt] = new int[tipsOfLevel.Count];
+                string levelStr = it.Current;
+                int level = int.Parse(levelStr);
+                JSONNode tipsOfLevel = Tips[levelStr];
+                tips[level] = new int[tipsOfLevel.Count];
                 for (int i = 0; i < tipsOfLevel.Count; i++)
                 {
-                    tips[stageInt][i] = int.Parse(tipsOfLevel[i].Value);
+                    tips[level][i] = int.Parse(tipsOfLevel[i].Value);
                 }
             }
 
@@ -160,12 +160,12 @@ namespace valvidor.piggy.carrot.logic.data
 
 
 
-        private static kShopLeaf ParseShopLeave(JSONNode shopItems, string type)
+        private static kShopLeaf ParseShopLeaf(JSONNode shopItems, string type)
         {
-            kShopLeaf shopLeave = new kShopLeaf();
-            shopLeave.id = "piggy." + type;
-            shopLeave.num = shopItems[type].AsInt;
-            return shopLeave;
+            kShopLeaf shopLeaf = new kShopLeaf();
+            shopLeaf.id = "piggy." + type;
+            shopLeaf.num = shopItems[type].AsInt;
+            return shopLeaf;
         }
 
 

@@ -34,12 +34,12 @@ namespace valvidor.piggy.carrot.logic.home
                 gui.Home.btnNewGame.gameObject.SetActive(false);
 
                 var homeAdLoader = AppDelegate.appDelegate.homeAdLoader;
-                var w = homeAdLoader.taskImage;
+                var texture = homeAdLoader.taskImage;
                 if (homeAdLoader.taskImage != null && !String.IsNullOrEmpty(homeAdLoader.taskUrl) && GameConst.EnableHomeAd)
                 {
                     IsHomeAdAdded = true;
                     gui.Home.btnNewGame.gameObject.SetActive(true);
-                    var sprite = UnityEngine.Sprite.Create(w, new UnityEngine.Rect(0f, 0f, (float)w.width, (float)w.height), new UnityEngine.Vector2(0.5f, 0.5f), 100);
+                    var sprite = UnityEngine.Sprite.Create(texture, new UnityEngine.Rect(0f, 0f, texture.width, texture.height), new UnityEngine.Vector2(0.5f, 0.5f), 100);
                     UnityEngine.GameObject go = new UnityEngine.GameObject();
                     UnityEngine.UI.Image image = go.AddComponent<UnityEngine.UI.Image>();
                     image.sprite = sprite;
@@ -123,9 +123,7 @@ namespace valvidor.piggy.carrot.logic.home
         {
             var size = _wrap.contentSize;
             var dropTitleTo = _titleBottom.position + new UnityEngine.Vector2(0f, 120f);
-            var ds = new CCMoveTo(1.6f, dropTitleTo);
-            var ds2 = new CCEaseBounceOut(ds);
-            _titleTop.runAction(ds2);
+            _titleTop.runAction(new CCEaseBounceOut(new CCMoveTo(1.6f, dropTitleTo)));
 
             var pig = PTHero.CtIdleView();
             pig.position = new UnityEngine.Vector2(size.x / 2 - 100, size.y + 200);
@@ -155,10 +153,10 @@ namespace valvidor.piggy.carrot.logic.home
             endPoint3.rotation = -10f;
             endPoint4.rotation = 10f;
 
-            var chs = new CCNode[] { pig, endPoint1, endPoint2, endPoint3, endPoint4 };
-            for (int i = 0; i < chs.Length; ++i)
+            var nodes = new CCNode[] { pig, endPoint1, endPoint2, endPoint3, endPoint4 };
+            for (int i = 0; i < nodes.Length; ++i)
 			{
-                chs[i].anchorPoint = new UnityEngine.Vector2(0.5f, 0f);
+                nodes[i].anchorPoint = new UnityEngine.Vector2(0.5f, 0f);
 
                 int dropTo = (int)_titleBottom.position.y + 42;
                 if (i == 5)
@@ -166,11 +164,10 @@ namespace valvidor.piggy.carrot.logic.home
                     dropTo -= 8;
                 }
 
-                var dch = new CCMoveTo(0.3f, new UnityEngine.Vector2(chs[i].position.x, dropTo));
-                chs[i].runAction(
+                nodes[i].runAction(
 					CCSequence.Actions(
 						new CCDelayTime((6 - i) * 0.2f + 1f), 
-						dch 
+						new CCMoveTo(0.3f, new UnityEngine.Vector2(nodes[i].position.x, dropTo))
 					)
 				);
 			}
@@ -282,21 +279,21 @@ namespace valvidor.piggy.carrot.logic.home
             gui.LoadingPage.loadingBar.setValueImmediately(0f);
             gui.LoadingPage.loadingBar.duration = 0.5f;
 
-            String publish8 = null;
+            String adsPath = null;
             if (GameConst.AdMode == GameConst.kAdMode.develope)
             {
-                publish8 = "hungry_piggy_carrot/develope/";
+                adsPath = "hungry_piggy_carrot/develope/";
             }
             else if (Setting.IsAdsDebugMode)
             {
-                publish8 = "hungry_piggy_carrot/debug/";
+                adsPath = "hungry_piggy_carrot/debug/";
             }
             else if (GameConst.AdMode == GameConst.kAdMode.publish)
             {
-                publish8 += "hungry_piggy_carrot/android/";
+                adsPath += "hungry_piggy_carrot/android/";
             }
 
-            AdsManager.Instance.loadFromServer("https://ads.example/ads/" + publish8, onLoadPercent, onLoadError);
+            AdsManager.Instance.loadFromServer("https://ads.example/ads/" + adsPath, onLoadPercent, onLoadError);
         }
 
         void onLoadPercent(int percent)

@@ -35,8 +35,8 @@ namespace valvidor.piggy.carrot.logic.store
                     Config.StoreEnergysSpbId
                 };
                 _session = new StoreSession(productIds,
-                    (UnityAction<PurchaseEventArgs>)onPurchaseComplete,
-                    (UnityAction<Product, PurchaseFailureReason>)onPurchaseFailed);
+                    onPurchaseComplete,
+                    onPurchaseFailed);
             }
             _session.initialize();
         }

@@ -77,8 +77,7 @@ namespace valvidor.piggy.carrot.logic.store
         {
             if (isInitialized())
             {
-                Product product = _StoreController.products.WithID(productId);
-                return (product);
+                return _StoreController.products.WithID(productId);
             }
             return null;
         }
