@@ -40,8 +40,7 @@ public class BBUITouchBase : CCNodeRGBA, CCTouchOneByOneDelegate
 
     override public void onExit()
     {
-        CCDirector director = CCDirector.sharedDirector;
-        director.touchDispatcher.removeDelegate(this);
+        CCDirector.sharedDirector.touchDispatcher.removeDelegate(this);
         base.onExit();
     }
 
@@ -78,15 +77,13 @@ public class BBUITouchBase : CCNodeRGBA, CCTouchOneByOneDelegate
     {
         get { return _touchEnabled; }
         set {
-            bool t = (bool)value;
-            if (_touchEnabled != t) {
-                _touchEnabled = t;
+            if (_touchEnabled != value) {
+                _touchEnabled = value;
                 if (_isRunning) {
-                    if (t) {
+                    if (value) {
                         registerWithTouchDispatcher();
                     }else {
-                        CCDirector director = CCDirector.sharedDirector;
-                        director.touchDispatcher.removeDelegate(this);
+                        CCDirector.sharedDirector.touchDispatcher.removeDelegate(this);
                         state = kBBUITouchState.waiting;
                     }
                 }
@@ -98,9 +95,8 @@ public class BBUITouchBase : CCNodeRGBA, CCTouchOneByOneDelegate
     {
         get { return _touchPriority; }
         set {
-            int t = (int)value;
-            if (_touchPriority != t) {
-                _touchPriority = t;
+            if (_touchPriority != value) {
+                _touchPriority = value;
                 if (_touchEnabled) {
                     isTouchEnabled = false;
                     isTouchEnabled = true;
@@ -190,8 +186,7 @@ public class BBUITouchBase : CCNodeRGBA, CCTouchOneByOneDelegate
 
     override public Vector2 convertTouchToNodeSpace(UITouch touch)
     {
-        Vector3 v3 = touch.location;
-        return convertToNodeSpace(v3);
+        return convertToNodeSpace(touch.location);
     }
 
     virtual public bool ccTouchBegan(UITouch touch)
@@ -277,8 +272,7 @@ public class BBUITouchBase : CCNodeRGBA, CCTouchOneByOneDelegate
 
     void registerWithTouchDispatcher()
     {
-        CCDirector director = CCDirector.sharedDirector;
-        director.touchDispatcher.addTargetedDelegate(this, _touchPriority, true);
+        CCDirector.sharedDirector.touchDispatcher.addTargetedDelegate(this, _touchPriority, true);
     }
 
     virtual protected void beganCall()

@@ -18,7 +18,7 @@ public struct BBUITouchPriority
 
     public BBUITouchPriority(int prt)
     {
-        int offset = (int)(prt / 10);
+        int offset = prt / 10;
 
         TH_PRT_BLACK = prt;
 

@@ -55,7 +55,7 @@ namespace VALVIDOR.Shared
 			_anchorPoint = new Vector2(0.5f, 0.5f);
 			_hAlignment = CCTextAlignment.Center;
             _vAlignment = CCVerticalTextAlignment.Center;
-			_ignorZOrder = false;
+			_ignoreZOrder = false;
 
 			this.dimensions = dimensions;
             this.horizontalAlignment = hAlignment;
@@ -235,8 +235,7 @@ namespace VALVIDOR.Shared
 			this._content.mesh.text = this._text;
 			if(FloatUtils.EQ(this._dimensions.x, 0))
             {
-				var w = this._content.mesh.preferredWidth;
-				this._content.mesh.textContainer.width = w;
+				this._content.mesh.textContainer.width = this._content.mesh.preferredWidth;
             }else{
 				this._content.mesh.textContainer.width = this._dimensions.x / 100;
 			}
@@ -244,15 +243,14 @@ namespace VALVIDOR.Shared
 			this._content.mesh.textContainer.height = this._content.mesh.preferredHeight;
             Bounds contentBounds = this.getLocalbounds();
 			//the size is all text's size
-            Vector2 size = (Vector2)ccUtils.UnitsToPixels(contentBounds.size);
-            this.contentSize = size;
+            this.contentSize = ccUtils.UnitsToPixels(contentBounds.size);
 			this._isContentDirty = true;
         }
 		
         protected override void draw()
         {
             ccUtils.CC_INCREMENT_GL_DRAWS(1);
-            if(!this._ignorZOrder)
+            if(!this._ignoreZOrder)
                 this._content.renderer.sortingOrder = CCDirector.sharedDirector.globolRendererSortingOrder++;
         }
 
@@ -298,15 +296,15 @@ namespace VALVIDOR.Shared
 			}
 		}
 		
-        public virtual bool ignorZOrder
+        public virtual bool ignoreZOrder
         {
             get
             {
-                return this._ignorZOrder;
+                return this._ignoreZOrder;
             }
             set
             {
-                this._ignorZOrder = value;
+                this._ignoreZOrder = value;
             }
         }
 		
@@ -321,7 +319,7 @@ namespace VALVIDOR.Shared
                 Vector2 centerPos = this._contentSize / 2;
                 
                 Bounds b = this.getLocalbounds();
-                Vector2 bSize = (Vector2)ccUtils.UnitsToPixels(b.size);
+                Vector2 bSize = ccUtils.UnitsToPixels(b.size);
                 if(this.verticalAlignment == CCVerticalTextAlignment.Top)
                   centerPos.y = this._contentSize.y - bSize.y / 2;
                 else if(this.verticalAlignment == CCVerticalTextAlignment.Bottom)
@@ -420,9 +418,8 @@ namespace VALVIDOR.Shared
 				return this._content.mesh.outlineWidth;
 			}
 			set{
-				var outlineWidth = value;
-				this._content.mesh.outlineWidth = outlineWidth;
-				this.faceDilate = outlineWidth * 1.25f;
+				this._content.mesh.outlineWidth = value;
+				this.faceDilate = value * 1.25f;
 			}
 		}
 
@@ -545,8 +542,7 @@ namespace VALVIDOR.Shared
             float w = this._content.mesh.textContainer.width;
             float h = this._content.mesh.textContainer.height;
             
-            var b = new Bounds(Vector3.zero, new Vector3(w, h, 0));
-            return b;
+            return new Bounds(Vector3.zero, new Vector3(w, h, 0));
 		}
 
 		//用来替换预定义gear类型用的
@@ -567,7 +563,7 @@ namespace VALVIDOR.Shared
         private bool _flipX;
         private bool _flipY;
         private bool _isContentDirty;
-        private bool _ignorZOrder;
+        private bool _ignoreZOrder;
 
     }
 }

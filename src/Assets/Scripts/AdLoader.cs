@@ -47,7 +47,7 @@ namespace valvidor
 					var fileData = System.IO.File.ReadAllBytes(localImagePath);
 					_taskImage = new Texture2D(2,2);
 					_taskImage.LoadImage(fileData);
-					_taskUrl = (string)_taskJson["url"];
+					_taskUrl = _taskJson["url"];
 				}else{
 					_taskJson = null;
 					_taskImage = null;
@@ -159,7 +159,7 @@ namespace valvidor
 				_taskJson = _newTaskJson;				
 				_taskImage = new Texture2D(2,2);
 				_taskImage.LoadImage(writeData);
-				_taskUrl = (String)_taskJson["url"];
+				_taskUrl = _taskJson["url"];
 
 				BBGamelib.FileUtils.WriteToFile(LocalTaskDirectory + TaskFile, _taskJson.ToString());
 				String writeImgFile = LocalTaskDirectory + System.IO.Path.GetFileName(_taskJson["img"].Value);

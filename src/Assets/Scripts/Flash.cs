@@ -18,14 +18,12 @@ public class Flash
 
 	public static BBFlashMovie GetMovie(string fileName, string className)
 	{
-		BBFlashMovie myMovie = BBFlashFactory.LoadFlash(fileName, true).ctMovie(className);
-		return myMovie;
+		return BBFlashFactory.LoadFlash(fileName, true).ctMovie(className);
 	}
 
 	public static BBFlashGraphic GetGraphic(string fileName, string className)
 	{
-		BBFlashGraphic myMovie = BBFlashFactory.LoadFlash(fileName, true).ctGraphic(className);
-		return myMovie;
+		return BBFlashFactory.LoadFlash(fileName, true).ctGraphic(className);
 	}
 
 	public static void RemoveFlashCache(string fileName)

@@ -81,7 +81,6 @@ namespace VALVIDOR.Shared
 					{
 						Vector2 pos = Camera.main.ScreenToWorldPoint(Input.mousePosition);
 
-						Vector2 diff = pos - _trailPrePosition;
 						_trailPrePosition = pos;
 
 						_trail.transform.LookAt(pos, Vector3.right);

@@ -31,7 +31,7 @@ namespace valvidor
         {
             if (!_isReady)
                 return;
-            Firebase.Analytics.Parameter[] LevelUpParameters = {
+            Firebase.Analytics.Parameter[] parameters = {
               new Firebase.Analytics.Parameter(
                 Firebase.Analytics.FirebaseAnalytics.ParameterItemId, item),
               new Firebase.Analytics.Parameter(
@@ -39,7 +39,7 @@ namespace valvidor
               new Firebase.Analytics.Parameter(
                 Firebase.Analytics.FirebaseAnalytics.ParameterValue, value ),
             };
-            FirebaseAnalytics.LogEvent(FirebaseAnalytics.EventSpendVirtualCurrency, LevelUpParameters);
+            FirebaseAnalytics.LogEvent(FirebaseAnalytics.EventSpendVirtualCurrency, parameters);
         }
 
         public static void LogOnAdVideoOpen(string placement, string adId) {
@@ -127,13 +127,13 @@ namespace valvidor
             if (!_isReady)
                 return;
 
-            Firebase.Analytics.Parameter[] LevelUpParameters = {
+            Firebase.Analytics.Parameter[] parameters = {
               new Firebase.Analytics.Parameter(
                 FirebaseAnalytics.ParameterLevel, level),
               new Firebase.Analytics.Parameter(
                 FirebaseAnalytics.ParameterScore, stars),
             };
-            FirebaseAnalytics.LogEvent("GameWin", LevelUpParameters);
+            FirebaseAnalytics.LogEvent("GameWin", parameters);
         }
 
         public static void LogGameFailed(int level)
