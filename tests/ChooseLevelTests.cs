@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-	// The choose-level screen (issue 5): stages, levels dialog, chests, info and item bars, leaves video, back.
+	// The choose-level screen: stages, levels dialog, chests, info and item bars, leaves video, back.
 	[Collection("InProcess")]
 	public class ChooseLevelTests : IDisposable
 	{

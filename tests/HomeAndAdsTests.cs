@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Start-up and Home (issue 4); ads, cross-promotion, rate alert and analytics (issue 9).
+	// Start-up and Home; ads, cross-promotion, rate alert and analytics.
 	[Collection("InProcess")]
 	public class HomeAndAdsTests : IDisposable
 	{
@@ -50,7 +50,7 @@ namespace Tests
 
 		static string Show(string o, int n) { return o.Split("> show")[n]; }
 
-		// ---- issue 4, through the Player ----
+		// ---- start-up and Home, through the Player ----
 
 		[Fact]
 		public void StartLoadsAdSettingsFromServerCacheOrResources()
@@ -108,7 +108,7 @@ namespace Tests
 			Assert.Contains("\"IsAdsDebugMode\":false", run.ReadData("seting.json"));
 		}
 
-		// ---- issue 9, through the Player ----
+		// ---- ads, cross-promotion and the rate alert, through the Player ----
 
 		[Fact]
 		public void AdSettingsSkipBadRowsAndLocalizeGroups()
@@ -129,7 +129,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void NewGameButtonFollowsTheCrossPromotionTask()   // issue 4 job 5, issue 9 job 3
+		public void NewGameButtonFollowsTheCrossPromotionTask()
 		{
 			Play(null, "wait 5\nshow\n", out var o);
 			Assert.DoesNotContain(H + "btnNewGame", o);

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Issue 10: TestLevels, sounds, window size, app exit, and the VALVIDOR.Shared helpers the game does not call.
+	// TestLevels, sounds, window size, app exit, and the VALVIDOR.Shared helpers the game does not call.
 	[Collection("InProcess")]
 	public class MiscTests
 	{

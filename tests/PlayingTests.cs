@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Playing a level (issue 6): PMain.Go, tips, moving, gravity, win, game over, pause, restart, next level, exit.
+	// Playing a level: PMain.Go, tips, moving, gravity, win, game over, pause, restart, next level, exit.
 	// Cell (c,r) (r from the bottom) is at window (481+87(c-4), 123+87r) on level 2 and (351+87(c-4), 123+87r) on level 3 (show).
 	[Collection("InProcess")]
 	public class PlayingTests : IDisposable

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests
 {
-	// The store (issue 8): energy dialog, power-ups and leaves, purchases, the got-items popup.
+	// The store: energy dialog, power-ups and leaves, purchases, the got-items popup.
 	[Collection("InProcess")]
 	public class StoreTests : IDisposable
 	{

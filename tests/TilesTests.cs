@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-	// Tiles and power-ups in play (issue 7): breaking, ice, pipes, bombs, guns, the item bar's power-ups.
+	// Tiles and power-ups in play: breaking, ice, pipes, bombs, guns, the item bar's power-ups.
 	[Collection("InProcess")]
 	public class TilesTests : IDisposable
 	{
